@@ -31,7 +31,7 @@ namespace KapiKart
         private String loginToken;
         String startupPath = System.Environment.CurrentDirectory+"\\Credentials.txt";
         private string HotelId;
-        private String ENDPOINTURL = "https://4001.pmsapi.example";
+        private String ENDPOINTURL = Properties.Settings.Default.ENDPOINTURL;
 
 
 

@@ -1,4 +1,3 @@
-using KapiKart.Data.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

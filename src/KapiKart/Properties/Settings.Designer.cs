@@ -12,5 +12,14 @@ namespace KapiKart.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://4001.pmsapi.example")]
+        public string ENDPOINTURL {
+            get {
+                return ((string)(this["ENDPOINTURL"]));
+            }
+        }
     }
 }

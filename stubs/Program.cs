@@ -1,0 +1,20 @@
+// Starts KapiKart's stand-ins from a data file: the PMS API, and the encoder of the file's "Lock Brand".
+// Usage: Stubs.exe <data file> <PMS API port>
+using System;
+using System.IO;
+using System.Threading;
+
+namespace Stubs
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            var data = PmsApi.Parse(File.ReadAllText(args.Length > 0 ? args[0] : "hotel.json"));
+            int port = args.Length > 1 ? int.Parse(args[1]) : 4001;
+            new PmsApi(data, port);
+            Console.WriteLine("PMS API stand-in: http://127.0.0.1:" + port + "/");
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}

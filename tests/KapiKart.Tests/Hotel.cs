@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using KapiKart;
+using Newtonsoft.Json.Linq;
+using Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace KapiKart.Tests
+{
+    // One hotel of the PMS stand-in on a free port of 127.0.0.1, and the program's FrmMain logged in to it.
+    public sealed class Hotel : IDisposable
+    {
+        public readonly JObject Data = PmsApi.Parse(@"{ ""Users"": [ { ""Tenant"": ""1001"", ""Usercode"": ""resepsiyon"", ""Password"": ""1234"" } ],
+            ""HotelConfig"": [], ""HOTEL_INTERFACE_CMD"": [], ""RES_NAME"": [], ""HOTEL_ENCODER_DEVICE"": [], ""HOTEL_ROOM"": [] }");
+        public readonly int Port = FreePort();
+        public PmsApi Pms;
+        public FrmMain Form;
+        private Thread loop;
+
+        public Hotel(string brand)
+        {
+            Config("DOORLOCK", "Lock Brand", brand);
+            Control.CheckForIllegalCrossThreadCalls = false;
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Config(string section, string key, string value)
+        {
+            ((JArray)Data["HotelConfig"]).Add(new JObject { ["HOTELID"] = "1001", ["PROGNAME"] = "EASYPMS", ["SECTIONSTR"] = section, ["KEYSTR"] = key, ["CURRENTVALUE"] = value });
+        }
+
+        public JObject Cmd(int id, string cmdType, string room, string cin = "2026-12-10 14:00:00", string cout = "2026-12-13 12:00:00", string guest = "Ali Veli", string keyCount = "", string phone = "", string lockNo = "", int resId = 0)
+        {
+            var row = new JObject { ["ID"] = id, ["HOTELID"] = "1001", ["RESID"] = resId, ["ROOMNO"] = room, ["LOCKNO"] = lockNo, ["GUESTNAME"] = guest, ["CIN"] = cin, ["COUT"] = cout,
+                ["KEYCOUNT"] = keyCount, ["INTERFACENAME"] = "", ["CMDTYPE"] = cmdType, ["CMD"] = "", ["SUCCESS"] = 0, ["RESPONSE"] = "", ["PHONE"] = phone };
+            lock (Data) ((JArray)Data["HOTEL_INTERFACE_CMD"]).Add(row);
+            return row;
+        }
+
+        public bool Start(string password = "1234")
+        {
+            Pms = new PmsApi(Data, Port);
+            Properties.Settings.Default["ENDPOINTURL"] = "http://127.0.0.1:" + Port + "/";
+            Form = new FrmMain();
+            return Form.login("1001", "resepsiyon", password);
+        }
+
+        public void RunLoop(string deviceId = "")
+        {
+            Form.ClassName = (string)Data["HotelConfig"][0]["CURRENTVALUE"];
+            Form.DeviceId = deviceId;
+            loop = new Thread(Form.KartYazWaitMode) { IsBackground = true };
+            loop.Start();
+        }
+
+        public string Response(JObject row)
+        {
+            lock (Data) return (string)row["RESPONSE"];
+        }
+
+        public string Log
+        {
+            get { return ((TextBox)typeof(FrmMain).GetField("txtLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)).Text; }
+        }
+
+        // Waits until every command row is done (SUCCESS=1), or the time is up.
+        public bool WaitDone(int seconds = 60)
+        {
+            return Wait(() => Data["HOTEL_INTERFACE_CMD"].All(r => (string)r["SUCCESS"] == "1"), seconds);
+        }
+
+        public bool Wait(Func<bool> done, int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                lock (Data)
+                {
+                    if (done()) return true;
+                }
+                Thread.Sleep(200);
+            }
+            return false;
+        }
+
+        public void Dispose()
+        {
+            if (loop != null) loop.Abort();
+            if (Pms != null) Pms.Stop();
+        }
+    }
+}

@@ -149,12 +149,12 @@ namespace KapiKart.Models
             cinMonth = CIN.Month.ToString();
             cinYear = CIN.Year.ToString();
             cinDay = CIN.Day.ToString();
-            cinHour = CIN.Hour.ToString();
-            cinMinute = CIN.Minute.ToString();
+            cinHour = CIN.Hour.ToString("00");
+            cinMinute = CIN.Minute.ToString("00");
 
             if (cinYear.Length == 4)
             {
-                cinYear = cinYear.Substring(0, 2);
+                cinYear = cinYear.Substring(2, 2);
             }
             if (cinMonth.Length == 1)
             {
@@ -167,15 +167,15 @@ namespace KapiKart.Models
 
             CinStr = cinDay + cinMonth + cinYear;
 
-            coutHour = COUT.Hour.ToString();
-            coutMinute = COUT.Minute.ToString();
+            coutHour = COUT.Hour.ToString("00");
+            coutMinute = COUT.Minute.ToString("00");
             coutYear = COUT.Year.ToString();
             coutMont = COUT.Month.ToString();
             coutDay = COUT.Day.ToString();
 
             if (coutYear.Length == 4)
             {
-                coutYear = coutYear.Substring(0, 2);
+                coutYear = coutYear.Substring(2, 2);
             }
             if (coutMont.Length == 1)
             {
@@ -194,6 +194,11 @@ namespace KapiKart.Models
             if (obj["ResultSets"][0][K]["KEYCOUNT"].ToString() == null || obj["ResultSets"][0][K]["KEYCOUNT"].ToString() =="")
             {
                 this.IslenecekAnahtarSayisi = 1;
+            }
+            else
+            {
+                int keyCount;
+                this.IslenecekAnahtarSayisi = int.TryParse(obj["ResultSets"][0][K]["KEYCOUNT"].ToString(), out keyCount) ? keyCount : 1;
             }
 
             if (!string.IsNullOrEmpty(Phone) && (SaltoWebServiceAdress != null || SaltoWebServiceAdress != ""))

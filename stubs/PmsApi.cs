@@ -79,12 +79,19 @@ namespace Stubs
             {
                 answer = new JObject { ["Success"] = false, ["Message"] = e.Message }.ToString(Formatting.None);
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(answer);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            try
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                context.Response.StatusCode = status;
+                context.Response.ContentType = "application/json";
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (Exception)
+            {
+                // the stand-in was stopped, or the program went away, while the answer was made
+            }
         }
 
         private string Answer(JObject request, ref int status)

@@ -14,6 +14,12 @@ namespace Stubs
             int port = args.Length > 1 ? int.Parse(args[1]) : 4001;
             new PmsApi(data, port);
             Console.WriteLine("PMS API stand-in: http://127.0.0.1:" + port + "/");
+            string brand = PmsApi.Config(data, "DOORLOCK", "Lock Brand");
+            string encoderPort = PmsApi.Config(data, "Kapı Kart", "Server Port");
+            if (brand == "Amadeus" || brand == "Salto")
+            {
+                new AmadeusEncoder(int.Parse(encoderPort));
+            }
             Thread.Sleep(Timeout.Infinite);
         }
     }

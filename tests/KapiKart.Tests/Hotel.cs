@@ -20,13 +20,17 @@ namespace KapiKart.Tests
         public readonly JObject Data = PmsApi.Parse(@"{ ""Users"": [ { ""Tenant"": ""1001"", ""Usercode"": ""resepsiyon"", ""Password"": ""1234"" } ],
             ""HotelConfig"": [], ""HOTEL_INTERFACE_CMD"": [], ""RES_NAME"": [], ""HOTEL_ENCODER_DEVICE"": [], ""HOTEL_ROOM"": [] }");
         public readonly int Port = FreePort();
+        public readonly int EncoderPort = FreePort();
         public PmsApi Pms;
+        public TcpDevice Encoder;
         public FrmMain Form;
         private Thread loop;
 
         public Hotel(string brand)
         {
             Config("DOORLOCK", "Lock Brand", brand);
+            Config("Kapı Kart", "Server Ip", "127.0.0.1");
+            Config("Kapı Kart", "Server Port", EncoderPort.ToString());
             Control.CheckForIllegalCrossThreadCalls = false;
         }
 
@@ -44,10 +48,10 @@ namespace KapiKart.Tests
             ((JArray)Data["HotelConfig"]).Add(new JObject { ["HOTELID"] = "1001", ["PROGNAME"] = "EASYPMS", ["SECTIONSTR"] = section, ["KEYSTR"] = key, ["CURRENTVALUE"] = value });
         }
 
-        public JObject Cmd(int id, string cmdType, string room, string cin = "2026-12-10 14:00:00", string cout = "2026-12-13 12:00:00", string guest = "Ali Veli", string keyCount = "", string phone = "", string lockNo = "", int resId = 0)
+        public JObject Cmd(int id, string cmdType, string room, string cin = "2026-12-10 14:00:00", string cout = "2026-12-13 12:00:00", string guest = "Ali Veli", string keyCount = "", string phone = "", string lockNo = "", int resId = 0, string device = "1")
         {
             var row = new JObject { ["ID"] = id, ["HOTELID"] = "1001", ["RESID"] = resId, ["ROOMNO"] = room, ["LOCKNO"] = lockNo, ["GUESTNAME"] = guest, ["CIN"] = cin, ["COUT"] = cout,
-                ["KEYCOUNT"] = keyCount, ["INTERFACENAME"] = "", ["CMDTYPE"] = cmdType, ["CMD"] = "", ["SUCCESS"] = 0, ["RESPONSE"] = "", ["PHONE"] = phone };
+                ["KEYCOUNT"] = keyCount, ["INTERFACENAME"] = device, ["CMDTYPE"] = cmdType, ["CMD"] = "", ["SUCCESS"] = 0, ["RESPONSE"] = "", ["PHONE"] = phone };
             lock (Data) ((JArray)Data["HOTEL_INTERFACE_CMD"]).Add(row);
             return row;
         }
@@ -57,6 +61,8 @@ namespace KapiKart.Tests
             Pms = new PmsApi(Data, Port);
             Properties.Settings.Default["ENDPOINTURL"] = "http://127.0.0.1:" + Port + "/";
             Form = new FrmMain();
+            Form.UserCode = "resepsiyon";
+            Form.Password = password;
             return Form.login("1001", "resepsiyon", password);
         }
 
@@ -102,6 +108,7 @@ namespace KapiKart.Tests
         {
             if (loop != null) loop.Abort();
             if (Pms != null) Pms.Stop();
+            if (Encoder != null) Encoder.Stop();
         }
     }
 }

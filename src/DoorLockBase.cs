@@ -171,6 +171,11 @@ namespace KapiKart.Models
         }
         public void AddLog(String txt, System.Windows.Forms.TextBox textBox)
         {
+            if (textBox.InvokeRequired)
+            {
+                textBox.Invoke(new Action<String, TextBox>(AddLog), txt, textBox);
+                return;
+            }
 
 
             textBox.Text += DateTime.Now.ToString() + "--> " + txt + "\r\n";

@@ -20,6 +20,14 @@ namespace Stubs
             {
                 new AmadeusEncoder(int.Parse(encoderPort));
             }
+            if (brand == "Adel")
+            {
+                new AdelEncoder(int.Parse(encoderPort));
+            }
+            if (brand == "Brassco")
+            {
+                new BrasscoEncoder(int.Parse(encoderPort));
+            }
             Thread.Sleep(Timeout.Infinite);
         }
     }

@@ -405,6 +405,11 @@ namespace KapiKart
 
         public void AddLog(string txt)
         {
+            if (txtLog.InvokeRequired)
+            {
+                txtLog.Invoke(new Action<string>(AddLog), txt);
+                return;
+            }
             txtLog.Text += System.DateTime.Now.ToString() + "--> " + txt + "\r\n";
             txtLog.SelectionStart = txtLog.Text.Length;
             txtLog.ScrollToCaret();

@@ -191,7 +191,7 @@ namespace KapiKart.Models
                 AddLog("Bağlantı sağlanıyor...", (TextBox)WriteLog);
                 if (Client == null)
                 {
-                    Client = new TcpClient(ServerIp, Convert.ToInt32(ServerPort));
+                    Client = new TcpClient(IpAdress, Convert.ToInt32(Port));
                     if (Client.Connected)
                     {
                         AddLog("Bağlantı sağlandı.", (TextBox)WriteLog);
@@ -206,7 +206,7 @@ namespace KapiKart.Models
                 {
                     if (!Client.Connected)
                     {
-                        Client.Connect(ServerIp, Convert.ToInt32(ServerPort));
+                        Client.Connect(IpAdress, Convert.ToInt32(Port));
                         if (Client.Connected) AddLog("Bağlantı sağlandı.", (TextBox)WriteLog);
                         return Client.Connected;
                     }

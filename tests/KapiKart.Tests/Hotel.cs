@@ -56,6 +56,36 @@ namespace KapiKart.Tests
             return row;
         }
 
+        public JObject ResName(int id, int resId)
+        {
+            var row = new JObject { ["ID"] = id, ["HOTELID"] = "1001", ["RESID"] = resId, ["CARDNO"] = "" };
+            lock (Data) ((JArray)Data["RES_NAME"]).Add(row);
+            return row;
+        }
+
+        public string CardNo(JObject resName)
+        {
+            lock (Data) return (string)resName["CARDNO"];
+        }
+
+        // Closes the message box that the program shows, and returns its text.
+        public static string CloseMessageBox(int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                Form box = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (box != null)
+                {
+                    string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    box.Invoke(new Action(box.Close));
+                    return text;
+                }
+                Thread.Sleep(200);
+            }
+            return null;
+        }
+
         public bool Start(string password = "1234")
         {
             Pms = new PmsApi(Data, Port);
@@ -88,6 +118,18 @@ namespace KapiKart.Tests
         public bool WaitDone(int seconds = 60)
         {
             return Wait(() => Data["HOTEL_INTERFACE_CMD"].All(r => (string)r["SUCCESS"] == "1"), seconds);
+        }
+
+        // Waits until every row is done and the encoder has had nothing new for a while (Brassco answers on its own thread).
+        public bool Settle(TcpDevice encoder)
+        {
+            int count = -1;
+            while (WaitDone() && count != encoder.Received.Count)
+            {
+                count = encoder.Received.Count;
+                Thread.Sleep(8000);
+            }
+            return count == encoder.Received.Count;
         }
 
         public bool Wait(Func<bool> done, int seconds = 60)

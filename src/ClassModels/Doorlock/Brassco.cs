@@ -253,11 +253,11 @@ namespace KapiKart.Models
                 {
                     string newCardStr = "";
                     newCardStr = s.Replace("<CHECKIN><OK>", "");
-                    newCardStr = s.Replace("<CHECKIN<OK", "");
-                    newCardStr = s.Replace("CHECKIN", "");
-                    newCardStr = s.Replace("OK", "");
-                    newCardStr = s.Replace("<", "");
-                    newCardStr = s.Replace(">", "");
+                    newCardStr = newCardStr.Replace("<CHECKIN<OK", "");
+                    newCardStr = newCardStr.Replace("CHECKIN", "");
+                    newCardStr = newCardStr.Replace("OK", "");
+                    newCardStr = newCardStr.Replace("<", "");
+                    newCardStr = newCardStr.Replace(">", "");
                     AddLog("New Card No: " + newCardStr, (TextBox)WriteLog);
                     if (newCardStr != "")
                     {
@@ -271,11 +271,11 @@ namespace KapiKart.Models
                 {
                     string cstr = "";
                     cstr = s.Replace("<COPY><OK>", "");
-                    cstr = s.Replace("<COPY<OK", "");
-                    cstr = s.Replace("COPY", "");
-                    cstr = s.Replace("OK", "");
-                    cstr = s.Replace("<", "");
-                    cstr = s.Replace(">", "");
+                    cstr = cstr.Replace("<COPY<OK", "");
+                    cstr = cstr.Replace("COPY", "");
+                    cstr = cstr.Replace("OK", "");
+                    cstr = cstr.Replace("<", "");
+                    cstr = cstr.Replace(">", "");
                     AddLog("Copy Card No: " + cstr, (TextBox)WriteLog);
                     if (cstr != "")
                     {

@@ -51,7 +51,7 @@ namespace KapiKart.Models
         {
             string responseFromServer = null;
 
-            var enprie = "";
+            var enprie = Url;
 
             if (enprie == "" || enprie == null)
             {

@@ -605,7 +605,8 @@ namespace KapiKart.Models
 
         public string ParsePhoneNumber(string phonenumber)
         {
-            return "";
+            var phoneNumberUtil = PhoneNumbers.PhoneNumberUtil.GetInstance();
+            return phoneNumberUtil.Format(phoneNumberUtil.Parse(phonenumber, "TR"), PhoneNumbers.PhoneNumberFormat.E164);
         }
 
         private string ClientOnRead(TcpClient client = null, SerialPort SP = null)

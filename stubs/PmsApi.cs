@@ -6,25 +6,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs
 {
-    public class PmsApi
+    public class PmsApi : HttpDevice
     {
         private readonly JObject data;
-        private readonly HttpListener listener = new HttpListener();
         private readonly HashSet<string> tokens = new HashSet<string>();
 
-        public PmsApi(JObject data, int port)
+        public PmsApi(JObject data, int port) : base(port)
         {
             this.data = data;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public static JObject Parse(string json)
@@ -40,62 +35,14 @@ namespace Stubs
             return row == null ? "" : (string)row["CURRENTVALUE"];
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         private static IEnumerable<JObject> Table(JObject data, string name)
         {
             return (data[name] as JArray ?? new JArray()).OfType<JObject>();
         }
 
-        private void Listen()
+        protected override string Answer(HttpListenerRequest http, string body, ref int status)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Serve(context));
-            }
-        }
-
-        private void Serve(HttpListenerContext context)
-        {
-            int status = 200;
-            string answer;
-            try
-            {
-                answer = Answer(Parse(new StreamReader(context.Request.InputStream).ReadToEnd()), ref status);
-            }
-            catch (Exception e)
-            {
-                answer = new JObject { ["Success"] = false, ["Message"] = e.Message }.ToString(Formatting.None);
-            }
-            try
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(answer);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-                // the stand-in was stopped, or the program went away, while the answer was made
-            }
-        }
-
-        private string Answer(JObject request, ref int status)
-        {
+            JObject request = Parse(body);
             string action = (string)request["Action"];
             string name = (string)request["Object"];
             Console.WriteLine("PMS: " + action + " " + name);

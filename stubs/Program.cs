@@ -20,6 +20,11 @@ namespace Stubs
             {
                 new AmadeusEncoder(int.Parse(encoderPort));
             }
+            if (brand == "Salto")
+            {
+                new SaltoWebService(new Uri(PmsApi.Config(data, "DOORLOCK", "Salto Web Service Url")).Port,
+                    PmsApi.Config(data, "DOORLOCK", "Salto Api User Name"), PmsApi.Config(data, "DOORLOCK", "Salto Api Password"));
+            }
             if (brand == "Adel")
             {
                 new AdelEncoder(int.Parse(encoderPort));

@@ -23,6 +23,7 @@ namespace KapiKart.Tests
         public readonly int EncoderPort = FreePort();
         public PmsApi Pms;
         public TcpDevice Encoder;
+        public HttpDevice Service;
         public FrmMain Form;
         private Thread loop;
 
@@ -151,6 +152,7 @@ namespace KapiKart.Tests
             if (loop != null) loop.Abort();
             if (Pms != null) Pms.Stop();
             if (Encoder != null) Encoder.Stop();
+            if (Service != null) Service.Stop();
         }
     }
 }

@@ -4,18 +4,23 @@ STUBS = stubs/bin/Debug/net48
 DATA ?= stubs/hotel.json
 PORT ?= 4001
 
-build:
+NATIVE = $(CURDIR)/stubs/bin
+
+build: $(NATIVE)/libbwusbapi.so
 	dotnet build src/KapiKart.csproj
 	dotnet build stubs/Stubs.csproj
 
+$(NATIVE)/lib%.so: stubs/%.c
+	mkdir -p $(NATIVE) && gcc -shared -fPIC -o $@ $<
+
 test: build
-	MONO_IOMAP=all xvfb-run -a dotnet test tests/KapiKart.Tests
+	LD_LIBRARY_PATH=$(NATIVE) MONO_IOMAP=all xvfb-run -a dotnet test tests/KapiKart.Tests
 
 run: build
 	rm -rf run && mkdir run && cp -r $(BIN)/. run/
 	sed 's#https://4001.pmsapi.example#http://127.0.0.1:$(PORT)/#' $(BIN)/KapiKart.exe.config > run/KapiKart.exe.config
 	printf '1001\nresepsiyon\n1234\n\n\n' > run/Credentials.txt
 	mono $(STUBS)/Stubs.exe $(DATA) $(PORT) & echo $$! > run/stubs.pid; \
-	cd run && MONO_IOMAP=all mono KapiKart.exe; kill `cat stubs.pid`
+	cd run && LD_LIBRARY_PATH=$(NATIVE) MONO_IOMAP=all mono KapiKart.exe; kill `cat stubs.pid`
 
 .PHONY: build test run

@@ -6,7 +6,7 @@ PORT ?= 4001
 
 NATIVE = $(CURDIR)/stubs/bin
 
-build: $(NATIVE)/libbwusbapi.so
+build: $(NATIVE)/libbwusbapi.so $(NATIVE)/libLevelLock.so
 	dotnet build src/KapiKart.csproj
 	dotnet build stubs/Stubs.csproj
 

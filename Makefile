@@ -19,7 +19,7 @@ test: build
 run: build
 	rm -rf run && mkdir run && cp -r $(BIN)/. run/
 	sed 's#https://4001.pmsapi.example#http://127.0.0.1:$(PORT)/#' $(BIN)/KapiKart.exe.config > run/KapiKart.exe.config
-	printf '1001\nresepsiyon\n1234\n\n\n' > run/Credentials.txt
+	printf '1001\nresepsiyon\n1234\n\n\n$(CURDIR)/stubs/Interface.sh\n' > run/Credentials.txt
 	mono $(STUBS)/Stubs.exe $(DATA) $(PORT) & echo $$! > run/stubs.pid; \
 	cd run && LD_LIBRARY_PATH=$(NATIVE) MONO_IOMAP=all mono KapiKart.exe; kill `cat stubs.pid`
 

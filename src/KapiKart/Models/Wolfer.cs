@@ -46,7 +46,7 @@ namespace KapiKart.Models
                 string Person_Knumber = obj["ResultSets"][0][K]["RESID"].ToString();
                 string Person_InterfaceId = obj["ResultSets"][0][K]["ID"].ToString();
 
-                string fileName = @"\\192.168.1.100\WOLFER Cardlock XVI\Interface.exe";
+                string fileName = string.IsNullOrEmpty(exeFileName) ? @"\\192.168.1.100\WOLFER Cardlock XVI\Interface.exe" : exeFileName;
                 string parameter = @"[ODANO] [USER] [SOYAD] [CITARIHI] [COUTTARIHI] [COSAATI] [KNO]";
                 AddLog($"File Name: {fileName} Params: {parameter}", (TextBox)WriteLog);
                 if (string.IsNullOrEmpty(Person_Surname))

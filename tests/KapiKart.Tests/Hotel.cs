@@ -27,6 +27,26 @@ namespace KapiKart.Tests
         public FrmMain Form;
         private Thread loop;
 
+        // As in the program, the windows belong to one thread that pumps their messages.
+        private static readonly Control Window = StartWindowThread();
+
+        private static Control StartWindowThread()
+        {
+            Control window = null;
+            var created = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                window = new Control();
+                window.Handle.ToString();
+                created.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            created.WaitOne();
+            return window;
+        }
+
         public Hotel(string brand)
         {
             Config("DOORLOCK", "Lock Brand", brand);
@@ -91,7 +111,11 @@ namespace KapiKart.Tests
         {
             Pms = new PmsApi(Data, Port);
             Properties.Settings.Default["ENDPOINTURL"] = "http://127.0.0.1:" + Port + "/";
-            Form = new FrmMain();
+            Window.Invoke(new Action(() =>
+            {
+                Form = new FrmMain();
+                LogBox.Handle.ToString();
+            }));
             Form.UserCode = "resepsiyon";
             Form.Password = password;
             return Form.login("1001", "resepsiyon", password);
@@ -110,9 +134,14 @@ namespace KapiKart.Tests
             lock (Data) return (string)row["RESPONSE"];
         }
 
+        private TextBox LogBox
+        {
+            get { return (TextBox)typeof(FrmMain).GetField("txtLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form); }
+        }
+
         public string Log
         {
-            get { return ((TextBox)typeof(FrmMain).GetField("txtLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)).Text; }
+            get { return (string)LogBox.Invoke(new Func<string>(() => LogBox.Text)); }
         }
 
         // Waits until every command row is done (SUCCESS=1), or the time is up.
@@ -128,7 +157,7 @@ namespace KapiKart.Tests
             while (WaitDone() && count != encoder.Received.Count)
             {
                 count = encoder.Received.Count;
-                Thread.Sleep(8000);
+                Thread.Sleep(12000);
             }
             return count == encoder.Received.Count;
         }

@@ -2,6 +2,7 @@
 // fields separated by the byte 0xB3, ETX and an LRC byte (XOR of every byte after STX up to and including ETX).
 // CN, CNn and CC write a card (room in the fifth field), CO and CP blank the card of the room in the fourth
 // field, LT reads the card on the encoder back; a bad LRC or an unknown command gets NAK.
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -17,6 +18,12 @@ namespace Stubs
         {
         }
 
+        // XOR of every byte after STX up to and including ETX.
+        private static byte Lrc(IEnumerable<byte> bytes)
+        {
+            return bytes.Aggregate((byte)0, (x, b) => (byte)(x ^ b));
+        }
+
         protected override void Serve(NetworkStream stream)
         {
             byte[] body;
@@ -28,7 +35,7 @@ namespace Stubs
                 string command = f.Length > 1 ? f[1] : "";
                 byte[] answer = { NAK };
                 string text = "NAK";
-                if (body.Aggregate(ETX, (x, b) => (byte)(x ^ b)) != lrc)
+                if (Lrc(body.Concat(new[] { ETX })) != lrc)
                 {
                 }
                 else if (Regex.IsMatch(command, @"^C[NC]\d*$") && f.Length > 4)
@@ -50,7 +57,7 @@ namespace Stubs
                     string[] read = { "", "LT", f.Length > 2 ? f[2] : "", "E", card[4], card.ElementAtOrDefault(10), card.ElementAtOrDefault(11), "" };
                     text = string.Join("|", read);
                     var frame = Frame(Separator, read).ToList();
-                    frame.Add(frame.Skip(1).Aggregate((byte)0, (x, b) => (byte)(x ^ b)));
+                    frame.Add(Lrc(frame.Skip(1)));
                     answer = frame.ToArray();
                 }
                 Send(stream, answer, text);

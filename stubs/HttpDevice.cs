@@ -1,4 +1,6 @@
 // What the HTTP stand-ins share: a listener on 127.0.0.1 that answers each request on the thread pool.
+// Every answer closes its connection: HttpListener drops a keep-alive connection after about 15 s idle,
+// and HttpWebRequest may send the next POST on it just then, which the program sees as a failed post.
 using System;
 using System.IO;
 using System.Net;
@@ -61,6 +63,7 @@ namespace Stubs
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
                 context.Response.StatusCode = status;
+                context.Response.KeepAlive = false;
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);

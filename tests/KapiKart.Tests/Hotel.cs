@@ -150,18 +150,6 @@ namespace KapiKart.Tests
             return Wait(() => Data["HOTEL_INTERFACE_CMD"].All(r => (string)r["SUCCESS"] == "1"), seconds);
         }
 
-        // Waits until every row is done and the encoder has had nothing new for a while (Brassco answers on its own thread).
-        public bool Settle(TcpDevice encoder)
-        {
-            int count = -1;
-            while (WaitDone() && count != encoder.Received.Count)
-            {
-                count = encoder.Received.Count;
-                Thread.Sleep(12000);
-            }
-            return count == encoder.Received.Count;
-        }
-
         public bool Wait(Func<bool> done, int seconds = 60)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);

@@ -13,6 +13,7 @@ namespace KapiKart.Models
     internal class Brassco : DoorLockBase, IZentatorDoorLock
     {
         private Task task;
+        private readonly AutoResetEvent answerHandled = new AutoResetEvent(false);
         public string EncoderId { get; set; }
         public string IpAdress { get; set; }
         public string Port { get; set; }
@@ -160,11 +161,13 @@ namespace KapiKart.Models
                     {
                         bf = buffer;
                     }
+                    answerHandled.Reset();
                     stream.Write(bf, 0, bf.Length);
                     string logText = System.Text.Encoding.ASCII.GetString(bf);
                     if (logText.Contains("<LOGIN>"))
                         logText = "<START><LOGIN><***><END>";
                     AddLog("Tcp Request: " + logText, (TextBox)WriteLog);
+                    answerHandled.WaitOne(60000);
                 }
                 else
                 {
@@ -224,6 +227,7 @@ namespace KapiKart.Models
                                     string responseData = System.Text.Encoding.ASCII.GetString(data);
                                     AddLog("Tcp Response: " + responseData, (TextBox)WriteLog);
                                     BrasscoKartDurumIsle(responseData);
+                                    answerHandled.Set();
                                 }
                             }
                         }

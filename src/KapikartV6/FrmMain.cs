@@ -619,6 +619,7 @@ namespace KapiKart
 
         private void FrmMain_Shown(object sender, EventArgs e)
         {
+            if (IsDisposed) return;
             #region oku
             if (System.IO.File.Exists(startupPath))
             {

@@ -1,3 +1,7 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace KapiKart.Tests
@@ -24,6 +28,23 @@ namespace KapiKart.Tests
                 Assert.False(hotel.Start("yanlis"));
                 Assert.False(hotel.Form.Islogin);
             }
+        }
+
+        [Fact]
+        public void VazgecInTheLoginDialogEndsTheProgram()
+        {
+            var program = new Thread(() => Application.Run(new FrmMain())) { IsBackground = true };
+            program.SetApartmentState(ApartmentState.STA);
+            program.Start();
+            Form login = null;
+            for (int i = 0; i < 100 && login == null; i++)
+            {
+                Thread.Sleep(200);
+                login = Application.OpenForms.Cast<Form>().ToArray().OfType<FrmLogin>().FirstOrDefault();
+            }
+            Assert.NotNull(login);
+            login.Invoke(new Action(login.CancelButton.PerformClick));
+            Assert.True(program.Join(30000));
         }
     }
 }

@@ -125,7 +125,16 @@ namespace KapiKart.Tests
         {
             Form.ClassName = (string)Data["HotelConfig"][0]["CURRENTVALUE"];
             Form.DeviceId = deviceId;
-            loop = new Thread(Form.KartYazWaitMode) { IsBackground = true };
+            loop = new Thread(() =>
+            {
+                try
+                {
+                    Form.KartYazWaitMode();
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true };
             loop.Start();
         }
 
@@ -167,6 +176,9 @@ namespace KapiKart.Tests
         public void Dispose()
         {
             if (loop != null) loop.Abort();
+            // Mono can lose that abort while HttpWebRequest waits, and a loop that goes on logging deadlocks the X11
+            // windows of the next tests: with its window gone, the loop ends at its next log line.
+            if (Form != null) Window.Invoke(new Action(Form.Dispose));
             if (Pms != null) Pms.Stop();
             if (Encoder != null) Encoder.Stop();
             if (Service != null) Service.Stop();

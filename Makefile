@@ -1,4 +1,4 @@
-# make test: builds src/, stubs/ and tests/ and runs the tests; make run: starts KapiKart against the stand-ins.
+# make test: builds src/, stubs/ and tests/ and runs the tests (naming each as it ends); make run: starts KapiKart against the stand-ins.
 BIN = src/bin/Debug/net48
 STUBS = stubs/bin/Debug/net48
 DATA ?= stubs/hotel.json
@@ -14,7 +14,7 @@ $(NATIVE)/lib%.so: stubs/%.c
 	mkdir -p $(NATIVE) && gcc -shared -fPIC -o $@ $<
 
 test: build
-	LD_LIBRARY_PATH=$(NATIVE) MONO_IOMAP=all xvfb-run -a dotnet test tests/KapiKart.Tests
+	LD_LIBRARY_PATH=$(NATIVE) MONO_IOMAP=all xvfb-run -a dotnet test tests/KapiKart.Tests --logger "console;verbosity=normal"
 
 run: build
 	rm -rf run && mkdir run && cp -r $(BIN)/. run/

@@ -92,15 +92,26 @@ namespace KapiKart.Tests
         // Closes the message box that the program shows, and returns its text.
         public static string CloseMessageBox(int seconds = 60)
         {
+            Form box = OpenForm(f => f.GetType().Name == "MessageBoxForm", seconds);
+            if (box == null)
+            {
+                return null;
+            }
+            string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            box.Invoke(new Action(box.Close));
+            return text;
+        }
+
+        // The first open window that matches, once one is open, or null when the time is up.
+        public static Form OpenForm(Func<Form, bool> match, int seconds)
+        {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < end)
             {
-                Form box = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                if (box != null)
+                Form form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(match);
+                if (form != null)
                 {
-                    string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                    box.Invoke(new Action(box.Close));
-                    return text;
+                    return form;
                 }
                 Thread.Sleep(200);
             }

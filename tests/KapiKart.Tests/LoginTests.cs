@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -36,12 +35,7 @@ namespace KapiKart.Tests
             var program = new Thread(() => Application.Run(new FrmMain())) { IsBackground = true };
             program.SetApartmentState(ApartmentState.STA);
             program.Start();
-            Form login = null;
-            for (int i = 0; i < 100 && login == null; i++)
-            {
-                Thread.Sleep(200);
-                login = Application.OpenForms.Cast<Form>().ToArray().OfType<FrmLogin>().FirstOrDefault();
-            }
+            Form login = Hotel.OpenForm(f => f is FrmLogin, 20);
             Assert.NotNull(login);
             login.Invoke(new Action(login.CancelButton.PerformClick));
             Assert.True(program.Join(30000));

@@ -162,11 +162,11 @@ namespace KapiKart.Models
                         bf = buffer;
                     }
                     answerHandled.Reset();
-                    stream.Write(bf, 0, bf.Length);
                     string logText = System.Text.Encoding.ASCII.GetString(bf);
                     if (logText.Contains("<LOGIN>"))
                         logText = "<START><LOGIN><***><END>";
                     AddLog("Tcp Request: " + logText, (TextBox)WriteLog);
+                    stream.Write(bf, 0, bf.Length);
                     answerHandled.WaitOne(60000);
                 }
                 else

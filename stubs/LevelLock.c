@@ -1,7 +1,8 @@
 /* Stand-in for LevelLock.dll, the driver of Kale Kilit's USB card encoder (a device, which can't be had here).
    Built by make into libLevelLock.so, which Mono loads for DllImport("LevelLock.dll"). The lock system's
    registration (licence) code is never accepted: LV3_SetAuthCode always answers 36 (Unmatched Authorized Code).
-   The card on the encoder keeps the room bytes and times that LV3_IssueGuestCard writes until it is blanked. */
+   The card on the encoder keeps the room bytes and times (yyyyMMddHHmm, read back as yyyy-MM-dd HH:mm) that
+   LV3_IssueGuestCard writes until it is blanked. */
 #include <stdio.h>
 #include <string.h>
 
@@ -31,8 +32,8 @@ short LV3_IssueGuestCard(unsigned char *roomPara, unsigned char *suite, short *p
                          const char *startTime, const char *endTime, unsigned char *opPara, short extRoomAmt)
 {
     memcpy(room, roomPara, 4);
-    snprintf(start_time, sizeof start_time, "%s", startTime);
-    snprintf(end_time, sizeof end_time, "%s", endTime);
+    snprintf(start_time, sizeof start_time, "%.4s-%.2s-%.2s %.2s:%.2s", startTime, startTime + 4, startTime + 6, startTime + 8, startTime + 10);
+    snprintf(end_time, sizeof end_time, "%.4s-%.2s-%.2s %.2s:%.2s", endTime, endTime + 4, endTime + 6, endTime + 8, endTime + 10);
     guest_card = 1;
     return 0;
 }

@@ -27,12 +27,11 @@ namespace KapiKart.Tests
                 Assert.True(hotel.Start());
                 hotel.RunLoop();
 
-                Assert.Equal("\r\nRead data:01111111110101012026121412002026121109053", Hotel.CloseMessageBox());
+                Assert.Equal("\r\nRead data:01111111110102032026121312002026121014000", Hotel.CloseMessageBox());
                 Assert.True(hotel.WaitDone());
                 Assert.Equal("Kart Hazırlandı", hotel.Response(sixDigits));
-                Assert.Equal("Kart Hazırlandı", hotel.Response(shortRoom));
+                Assert.Equal("Oda numarası 6 haneli olmalıdır: 305", hotel.Response(shortRoom));
                 Assert.Equal("OK", hotel.Response(read));
-                Assert.Equal("0111111111010101202612141200202612110905305" + new string('0', 43), CardOnEncoder());
 
                 var copy = hotel.Cmd(4, "COPY", "010203");
                 Assert.True(hotel.WaitDone());
@@ -43,6 +42,10 @@ namespace KapiKart.Tests
                 Assert.True(hotel.WaitDone());
                 Assert.Equal("OK", hotel.Response(delete));
                 Assert.Null(CardOnEncoder());
+
+                var blank = hotel.Cmd(6, "DELETECARD", "010203");
+                Assert.True(hotel.WaitDone());
+                Assert.Equal("Blank Card.Error Code:52", hotel.Response(blank));
             }
         }
     }

@@ -56,7 +56,7 @@ namespace KapiKart.Tests
 
                 var reader = new Thread(() => kaleKilit.CardRead(rows, 2));
                 reader.Start();
-                Assert.Equal("Oda No: 101\r\n------------------\r\nCheckIn Time: 202612101400\r\n------------------\r\nCheckOut Time:202612131215\r\n"
+                Assert.Equal("Oda No: 101\r\n------------------\r\nCheckIn Time: 2026-12-10 14:00\r\n------------------\r\nCheckOut Time:2026-12-13 12:15\r\n"
                     + "------------------\r\nLock No: 1101", Hotel.CloseMessageBox());
                 reader.Join();
                 Assert.Equal("OK", hotel.Response(read));

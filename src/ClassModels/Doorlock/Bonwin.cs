@@ -253,7 +253,7 @@ namespace KapiKart.Models
                 int BakInfo = 0;
                 BakInfo = st_cancelkey(cardKind, 15);
                 AddLog(ShowWrInfo(BakInfo), (TextBox)WriteLog);
-                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, "OK", loginToken);
+                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, BakInfo == 0 ? "OK" : ShowWrInfo(BakInfo), loginToken);
             }
             catch (Exception ex)
             {
@@ -318,7 +318,7 @@ namespace KapiKart.Models
                         MessageBox.Show("\r\n" + "Read data:" + ReadText);
                     }
                 }
-                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, "OK", loginToken);
+                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, BakInfo == 0 ? "OK" : ShowWrInfo(BakInfo), loginToken);
             }
             catch (Exception ex)
             {
@@ -372,7 +372,7 @@ namespace KapiKart.Models
                 if (_getRoomNo != null)
                 {
                     if (_getRoomNo.Length != 6)
-                        _getRoomNo = "010101";
+                        throw new Exception("Oda numarası 6 haneli olmalıdır: " + _getRoomNo);
                 }
                 Encoding Str = System.Text.Encoding.GetEncoding("gb2312");
                 _getKeyType =
@@ -383,8 +383,9 @@ namespace KapiKart.Models
                     AddLog("Write data:" + _getKeyType, (TextBox)WriteLog);
                 string ret = ShowWrInfo(iRecord);
                 AddLog(ret, (TextBox)WriteLog);
-                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, "Kart Hazırlandı", loginToken);
-                AddLog("Anahtar hazırlandı!", (TextBox)WriteLog);
+                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, iRecord == 0 ? "Kart Hazırlandı" : ret, loginToken);
+                if (iRecord == 0)
+                    AddLog("Anahtar hazırlandı!", (TextBox)WriteLog);
             }
             catch (Exception ex)
             {

@@ -495,7 +495,7 @@ namespace KapiKart.Models
 
             if ((HataFonksiyon == "ReadRom") && (HataKodu == -3)) Sonuc += "Cihazda Kart Yok!";
 
-            if (HataKodu == 65533) Sonuc += "Cihazda Kart Yok!";
+            if ((UInt16)HataKodu == 65533) Sonuc += "Cihazda Kart Yok!";
 
             if ((HataFonksiyon == "ReadCardInfoStr") && (HataKodu == 253)) Sonuc += "Cihazda Kart Yok!";
 
@@ -576,6 +576,8 @@ namespace KapiKart.Models
             if (RtCode != 0)
             {
                 AddLog(HataIsle2((Int16)RtCode, "ReadCard"), (TextBox)WriteLog);
+                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), "1", HotelId, HataIsle2((Int16)RtCode, "ReadCard"), loginToken);
+                return;
             }
             KartNo = "";
             for (i = 0; i < 7; i++)
@@ -826,7 +828,7 @@ namespace KapiKart.Models
             }
             catch (Exception ex)
             {
-                var d = Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), "1", HotelId, "OK", loginToken);
+                var d = Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), "1", HotelId, "Kart Silinirken Hata Oluştu! " + ex.Message, loginToken);
 
                 AddLog("Kart Silinirken Hata Oluştu! " + ex.Message, (TextBox)WriteLog);
             }
@@ -916,7 +918,7 @@ namespace KapiKart.Models
                     {
                         if (arr[g].ToString().Length > 1)
                         {
-                            dict = arr[g].Split(new string[] { "\r\n" }, StringSplitOptions.None).Where(x => x != null).Select(x => x.Split(':')).ToDictionary(x => x[0], x => x[1]);
+                            dict = arr[g].Split(new string[] { "\r\n" }, StringSplitOptions.None).Where(x => x != null).Select(x => x.Split(new[] { ':' }, 2)).ToDictionary(x => x[0], x => x.ElementAtOrDefault(1) ?? "");
                             if (arr[g].ToString().Contains("Open Kith Room Amount"))
                             {
                                 break;
@@ -980,6 +982,7 @@ namespace KapiKart.Models
             catch (Exception ex)
             {
                 AddLog("Kart okunurken hata oluştu " + ex.Message, (TextBox)WriteLog);
+                throw;
             }
 
         }

@@ -71,6 +71,7 @@ namespace KapiKart.Models
                 process.StartInfo.Arguments = parameter;
                 process.StartInfo.UseShellExecute = false;
                 process.Start();
+                process.Dispose();
                 Hotel_Interface_Cmd_Update(Person_InterfaceId, 1.ToString(), base.HotelId.ToString(), "OK", base.loginToken);
                 AddLog("Kart Hazırlandı!", (TextBox)WriteLog);
             }

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Net;
 using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -69,7 +70,7 @@ namespace KapiKart
 
             if (HataFonksiyon == "MakeCardOpenPort" && HataKodu == -2) Message += "Cihaza Bağlanılamadı!";
             if (HataFonksiyon == "ReadRom" && HataKodu == -3) Message += "Cihazda Kart Yok!";
-            if (HataKodu == 65533) Message += "Cihazda Kart Yok!";
+            if ((ushort)HataKodu == 65533) Message += "Cihazda Kart Yok!";
             if (HataFonksiyon == "ReadCardInfoStr" && HataKodu == 253) Message += "Cihazda Kart Yok!";
             if (HataFonksiyon == "SystemInitialization" && HataKodu == 41) Message += "USB Dongle Takılı Değil!";
             if (HataFonksiyon == "Lisans") Message += " Lisans Bilgisi Hatalı!";
@@ -86,7 +87,7 @@ namespace KapiKart
 
             if (HataFonksiyon == "MakeCardOpenPort" && HataKodu == -2) Message += "Cihaza Bağlanılamadı!";
             if (HataFonksiyon == "ReadRom" && HataKodu == -3) Message += "Cihazda Kart Yok!";
-            if (HataKodu == 65533) Message += "Cihazda Kart Yok!";
+            if ((ushort)HataKodu == 65533) Message += "Cihazda Kart Yok!";
             if (HataFonksiyon == "ReadCardInfoStr" && HataKodu == 253) Message += "Cihazda Kart Yok!";
             if (HataFonksiyon == "SystemInitialization" && HataKodu == 41) Message += "USB Dongle Takılı Değil!";
             if (HataFonksiyon == "Lisans") Message += " Lisans Bilgisi Hatalı!";
@@ -155,6 +156,11 @@ namespace KapiKart
 
             
             AddLog("Class name: " + ClassName);
+            if (tipNesnesi == null)
+            {
+                AddLog("Kapı kilit markası bulunamadı: " + ClassName);
+                return;
+            }
 
             IZentatorDoorLock zentatorDoorLock = (IZentatorDoorLock)Activator.CreateInstance(tipNesnesi);
             zentatorDoorLock.Client = client;
@@ -396,7 +402,7 @@ namespace KapiKart
                 Data = post(@"{
                            ""Action"":""Update"",
                            ""Object"":""HOTEL_INTERFACE_CMD"",
-                           ""Row"":{""ID"":""" + Id + @""", ""SUCCESS"": """ + success + @""",""HOTELID"": """ + HotelId + @""",""RESPONSE"": """ + message + @"""},
+                           ""Row"":{""ID"":" + JsonConvert.ToString(Id) + @", ""SUCCESS"": " + JsonConvert.ToString(success) + @",""HOTELID"": " + JsonConvert.ToString(HotelId) + @",""RESPONSE"": " + JsonConvert.ToString(message) + @"},
                            ""SelectAfterUpdate"": [""HOTELID""],                       
                            ""LoginToken"":""" + LoginToken + @"""}");
 
@@ -498,7 +504,7 @@ namespace KapiKart
 
                     hresponse.Close();
                 }
-                catch (WebException ex)
+                catch (WebException ex) when (ex.Response != null)
                 {
                     using (WebResponse response = ex.Response)
                     {
@@ -517,6 +523,7 @@ namespace KapiKart
 
                 if (dataError)
                 {
+                    AddLog("Http Post Error: " + e.Message);
                     return "{}";
                 }
                 AddLog("Http Post Error: " + e.Message);
@@ -557,12 +564,12 @@ namespace KapiKart
 
         public  bool login(string _hotelid, string user, string password, string __Endpoint = null)
         {
-            string Data = post(@"{ ""Action"":""Login"", ""Tenant"":""" + _hotelid + @""", ""Usercode"":""" + user + @""", ""Password"":""" + password + @""" }");
+            string Data = post(@"{ ""Action"":""Login"", ""Tenant"":" + JsonConvert.ToString(_hotelid) + @", ""Usercode"":" + JsonConvert.ToString(user) + @", ""Password"":" + JsonConvert.ToString(password) + @" }");
 
             JObject resultData = JObject.Parse(Data);
 
             
-            if ((bool)resultData["Success"])
+            if ((bool?)resultData["Success"] == true)
             {
                 loginToken = (string)resultData["LoginToken"];
                 HotelId = _hotelid;
@@ -663,8 +670,8 @@ namespace KapiKart
                     txtOdaNo.Text = ((DGVGuests.SelectedRows[0].Cells[0]).Value?.ToString())??"";
                     txtSiraNo.Text = ((DGVGuests.SelectedRows[0].Cells[1]).Value?.ToString())??"";
                     txtGuestName.Text = ((DGVGuests.SelectedRows[0].Cells[2]).Value?.ToString()) ?? "";
-                    txtCIN.Text = (((DGVGuests.SelectedRows[0].Cells[3]).Value?.ToString()) ?? "").Substring(0,10);
-                    txtCOUT.Text = (((DGVGuests.SelectedRows[0].Cells[4]).Value?.ToString()) ?? "").Substring(0, 10);
+                    txtCIN.Text = (((DGVGuests.SelectedRows[0].Cells[3]).Value?.ToString()) ?? "").PadRight(10).Substring(0,10).Trim();
+                    txtCOUT.Text = (((DGVGuests.SelectedRows[0].Cells[4]).Value?.ToString()) ?? "").PadRight(10).Substring(0, 10).Trim();
                     txtCINTIME.Text = ((DGVGuests.SelectedRows[0].Cells[5]).Value?.ToString()) ?? "";
                     txtCOUTTIME.Text = ((DGVGuests.SelectedRows[0].Cells[6]).Value?.ToString()) ?? "";
                     txtKarNo.Text = ((DGVGuests.SelectedRows[0].Cells[7]).Value?.ToString()) ?? "";

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace KapiKart.Tests
@@ -20,12 +21,29 @@ namespace KapiKart.Tests
         }
 
         [Fact]
-        public void WrongPasswordDoesNotLogIn()
+        public void WrongPasswordOrUnreachablePmsDoesNotLogInAndQuotesAreSentAsTyped()
         {
             using (var hotel = new Hotel("Amadeus"))
             {
                 Assert.False(hotel.Start("yanlis"));
                 Assert.False(hotel.Form.Islogin);
+                ((JArray)hotel.Data["Users"]).Add(new JObject { ["Tenant"] = "1001", ["Usercode"] = "on\"ur", ["Password"] = "12\\34" });
+                Assert.True(hotel.Form.login("1001", "on\"ur", "12\\34"));
+
+                hotel.Pms.Stop();
+                Assert.False(hotel.Form.login("1001", "resepsiyon", "1234"));
+                Assert.Contains("Http Post Error: ", hotel.Log);
+            }
+        }
+
+        [Fact]
+        public void AnUnknownLockBrandIsLoggedAndEndsTheLoop()
+        {
+            using (var hotel = new Hotel("Yok"))
+            {
+                Assert.True(hotel.Start());
+                hotel.RunLoop();
+                Assert.True(hotel.Wait(() => hotel.Log.Contains("Kapı kilit markası bulunamadı: Yok")));
             }
         }
 

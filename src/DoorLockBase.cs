@@ -104,7 +104,7 @@ namespace KapiKart.Models
                 webresponse.Close();
 
             }
-            catch (WebException e)
+            catch (WebException e) when (e.Response != null)
             {
                 using (WebResponse response = e.Response)
                 {

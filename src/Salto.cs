@@ -83,22 +83,22 @@ namespace KapiKart.Models
             string ROOMNO = obj["ResultSets"][0][K]["ROOMNO"].ToString();
             string INTERFACENAME = obj["ResultSets"][0][K]["INTERFACENAME"].ToString();
 
-            if (SaltoWebServiceAdress != null || SaltoWebServiceAdress !="") 
+            if (!string.IsNullOrEmpty(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", ""))) 
             {
                 AddLog("Cout komutu gönderildi...", (TextBox)WriteLog);
                 SaltoPhoneCout(obj["ResultSets"][0][K]["ROOMNO"].ToString(), obj["ResultSets"][0][K]["ID"].ToString());
             }
             else
             {
-                SendText(Client, CinCmd(
+                string res = SendText(Client, CinCmd(
                             LOdaNO: ROOMNO,
                             DeviceId: INTERFACENAME,
                             Cmd: CMD,
                             KeyCount: null,
                             cmdtype: "DELETECARD"
-                            ));
+                            )) ?? "";
 
-                Hotel_Interface_Cmd_Update(ID, "1", HotelId, "OK", loginToken);
+                Hotel_Interface_Cmd_Update(ID, "1", HotelId, res.StartsWith("\x06") ? "OK" : "Kart Silinemedi! " + res.Replace("\x15", "NAK"), loginToken);
             }
         }
 
@@ -201,7 +201,7 @@ namespace KapiKart.Models
                 this.IslenecekAnahtarSayisi = int.TryParse(obj["ResultSets"][0][K]["KEYCOUNT"].ToString(), out keyCount) ? keyCount : 1;
             }
 
-            if (!string.IsNullOrEmpty(Phone) && (SaltoWebServiceAdress != null || SaltoWebServiceAdress != ""))
+            if (!string.IsNullOrEmpty(Phone) && !string.IsNullOrEmpty(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", "")))
             {
                 SaltoPhoneCin(roomNo, Phone,  obj["ResultSets"][0][K]["CIN"].ToString(),
                     obj["ResultSets"][0][K]["COUT"].ToString(), 
@@ -377,7 +377,7 @@ namespace KapiKart.Models
                     if (string.IsNullOrEmpty(this.IpAdress) || string.IsNullOrEmpty(this.Port))
                         return false;
 
-                    if (this.Client == null)
+                    if (this.Client == null || !Client.Connected)
                     {
                         this.Client = new TcpClient();
                         Client.Connect(IpAdress, Convert.ToInt32(Port));
@@ -564,7 +564,7 @@ namespace KapiKart.Models
             SaltoWebServiceConnectAdress = this.SaltoWebServiceAdress + "/oauth/connect/token";
 
             string posJsonData =
-                    $@"client_id=webapp&grant_type=password&password={ SaltoPassword}&scope=offline_access+global&username={ SaltoUserName}";
+                    $@"client_id=webapp&grant_type=password&password={ Uri.EscapeDataString(SaltoPassword)}&scope=offline_access+global&username={ Uri.EscapeDataString(SaltoUserName)}";
 
             string ConnectionString = post(posJsonData, null, this.SaltoWebServiceConnectAdress , "application/x-www-form-urlencoded");
 

@@ -1,7 +1,8 @@
 // Stand-in for the Amadeus / Salto card encoder on TCP (a device, which can't be had here). Frames are STX,
 // fields separated by the byte 0xB3, ETX and an LRC byte (XOR of every byte after STX up to and including ETX).
 // CN, CNn and CC write a card (room in the fifth field), CO and CP blank the card of the room in the fourth
-// field, LT reads the card on the encoder back; a bad LRC or an unknown command gets NAK.
+// field, LT reads the card on the encoder back; a bad LRC, an unknown command or a CO/CP for a room whose card
+// is not on the encoder gets NAK.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
@@ -44,11 +45,17 @@ namespace Stubs
                     answer = new[] { ACK };
                     text = "ACK";
                 }
-                else if ((command == "CO" || command == "CP") && f.Length > 3)
+                else if (command == "CO" || command == "CP")
                 {
-                    lock (this) if (Card != null && Card[4] == f[3]) Card = null;
-                    answer = new[] { ACK };
-                    text = "ACK";
+                    lock (this)
+                    {
+                        if (f.Length > 3 && Card != null && Card[4] == f[3])
+                        {
+                            Card = null;
+                            answer = new[] { ACK };
+                            text = "ACK";
+                        }
+                    }
                 }
                 else if (command == "LT")
                 {

@@ -206,7 +206,7 @@ namespace KapiKart.Models
                 {
                     if (!Client.Connected)
                     {
-                        Client.Connect(IpAdress, Convert.ToInt32(Port));
+                        Client = new TcpClient(IpAdress, Convert.ToInt32(Port));
                         if (Client.Connected) AddLog("Bağlantı sağlandı.", (TextBox)WriteLog);
                         return Client.Connected;
                     }

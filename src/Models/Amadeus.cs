@@ -42,8 +42,8 @@ namespace KapiKart.Models
             string RoomNo = obj["ResultSets"][0][K]["ROOMNO"].ToString();
             string DeviceId = obj["ResultSets"][0][K]["INTERFACENAME"].ToString();
 
-            SendText(Client, CinCmd(false, RoomNo, null, null, null, null, DeviceId, Command, null, "DELETECARD"));
-            Hotel_Interface_Cmd_Update(Id, 1.ToString(), HotelId, "OK", loginToken);
+            string DoorLockResponse = SendText(Client, CinCmd(false, RoomNo, null, null, null, null, DeviceId, Command, null, "DELETECARD")) ?? "";
+            Hotel_Interface_Cmd_Update(Id, 1.ToString(), HotelId, DoorLockResponse.StartsWith("\x06") ? "OK" : "Kart Silinemedi! " + DoorLockResponse.Replace("\x15", "NAK"), loginToken);
         }
 
         public void CardRead(Newtonsoft.Json.Linq.JObject obj, int K)
@@ -233,7 +233,7 @@ namespace KapiKart.Models
                     return false;
                 }
 
-                if (Client == null)
+                if (Client == null || !Client.Connected)
                 {
                     Client = new TcpClient();
                     Client.Connect(IpAdress, Convert.ToInt32(Port));

@@ -28,8 +28,8 @@ namespace KapiKart.Tests
                 Assert.True(hotel.Wait(() => hotel.CardNo(otherRes) == "00000002"), hotel.Log);
                 string box = Hotel.CloseMessageBox(120);
                 Assert.True(box != null, hotel.Log);
-                Assert.StartsWith("Oda No: 102\r\n------------------\r\nGuest Name: Ayse Yilmaz\r\n------------------\r\nCheckIn Time: 2026.12.10 14:00\r\n"
-                    + "------------------\r\nCheckOut Time:2026.12.14 09:05", box);
+                Assert.Equal("Oda No: 102\r\n------------------\r\nGuest Name: Ayse Yilmaz\r\n------------------\r\nCheckIn Time: 2026.12.10 14:00\r\n"
+                    + "------------------\r\nCheckOut Time:2026.12.14 09:05\r\n------------------\r\n", box);
                 Assert.True(hotel.WaitDone());
                 Assert.Equal(new[] { "OK", "OK", "OK", "OK", "OK" }, new[] { cin, otherCin, copy, delete, read }.Select(hotel.Response));
                 Assert.Equal(new[]

@@ -11,9 +11,9 @@ namespace KapiKart.Tests
             int port = Hotel.FreePort();
             hotel.Config("DOORLOCK", "Salto Web Service Url", "http://127.0.0.1:" + port);
             hotel.Config("DOORLOCK", "Salto Api User Name", "kapikart");
-            hotel.Config("DOORLOCK", "Salto Api Password", "gizli");
+            hotel.Config("DOORLOCK", "Salto Api Password", "gizli&1+2");
             hotel.Encoder = new AmadeusEncoder(hotel.EncoderPort);
-            var service = new SaltoWebService(port, "kapikart", "gizli");
+            var service = new SaltoWebService(port, "kapikart", "gizli&1+2");
             hotel.Service = service;
             Assert.True(hotel.Start());
             return service;

@@ -96,7 +96,7 @@ namespace KapiKart.Models
             {
                 if (GuestName.Length > 20)
                 {
-                    GuestName = GuestName.Substring(0, 19);
+                    GuestName = GuestName.Substring(0, 20);
                 }
             }
 
@@ -113,13 +113,13 @@ namespace KapiKart.Models
         {
             try
             {
-                if (Client == null)
+                if (Client == null || !Client.Connected)
                 {
                     Client = new TcpClient(IpAdress, Convert.ToInt32(Port));
                 }
                 if (Client.Connected)
                 {
-                    if (task == null)
+                    if (task == null || task.IsCompleted)
                     {
                         task = new Task(() => ClientOnRead(Client));
                         task.Start();
@@ -172,11 +172,13 @@ namespace KapiKart.Models
                 else
                 {
                     AddLog("Tcp Bağlantı Başarısız.  ", (TextBox)WriteLog);
+                    throw new Exception("Tcp Bağlantı Başarısız.");
                 }
             }
             catch (Exception ex)
             {
                 AddLog("Hata. Hata kodu =" + ex.Message, (TextBox)WriteLog);
+                throw;
             }
         }
 
@@ -223,8 +225,8 @@ namespace KapiKart.Models
 
                                 if (stream.DataAvailable)
                                 {
-                                    stream.Read(data, 0, client.ReceiveBufferSize);
-                                    string responseData = System.Text.Encoding.ASCII.GetString(data);
+                                    int bytes = stream.Read(data, 0, client.ReceiveBufferSize);
+                                    string responseData = System.Text.Encoding.ASCII.GetString(data, 0, bytes);
                                     AddLog("Tcp Response: " + responseData, (TextBox)WriteLog);
                                     BrasscoKartDurumIsle(responseData);
                                     answerHandled.Set();
@@ -401,7 +403,7 @@ namespace KapiKart.Models
                 }
                 if (CardNO.Length > 50)
                 {
-                    CardNO = CardNO.Substring(0, 49);
+                    CardNO = CardNO.Substring(0, 50);
                 }
                 CardNO = CardNO.Replace("\0", "");
                 _getJson = post(@"{

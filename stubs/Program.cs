@@ -20,7 +20,7 @@ namespace Stubs
             {
                 new AmadeusEncoder(int.Parse(encoderPort));
             }
-            if (brand == "Salto")
+            if (brand == "Salto" && PmsApi.Config(data, "DOORLOCK", "Salto Web Service Url") != "")
             {
                 new SaltoWebService(new Uri(PmsApi.Config(data, "DOORLOCK", "Salto Web Service Url")).Port,
                     PmsApi.Config(data, "DOORLOCK", "Salto Api User Name"), PmsApi.Config(data, "DOORLOCK", "Salto Api Password"));

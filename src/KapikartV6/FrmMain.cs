@@ -610,7 +610,7 @@ namespace KapiKart
 
             JObject response = JObject.Parse(Data);
             
-            if ((bool)response["Success"])
+            if ((bool?)response["Success"] == true)
             {
                 MessageBox.Show("Kart bilgisi silindi.", "ZentatorKapıKart", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 

@@ -167,7 +167,9 @@ namespace KapiKart.Models
                         logText = "<START><LOGIN><***><END>";
                     AddLog("Tcp Request: " + logText, (TextBox)WriteLog);
                     stream.Write(bf, 0, bf.Length);
-                    answerHandled.WaitOne(60000);
+                    // The reader, logging in again from its own loop, does not wait for the answer that only it reads.
+                    if (Task.CurrentId != task.Id)
+                        answerHandled.WaitOne(60000);
                 }
                 else
                 {

@@ -1,5 +1,6 @@
 // What the encoder stand-ins share: a TCP listener on 127.0.0.1 that serves each connection on its own thread,
-// reads STX ... ETX frames, and prints and keeps what it receives.
+// reads STX ... ETX frames, and prints and keeps what it receives. Stop ends its connections too, as an encoder
+// that is switched off.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +17,7 @@ namespace Stubs
         public const byte STX = 0x02, ETX = 0x03, ACK = 0x06, NAK = 0x15;
         public readonly List<string> Received = new List<string>();
         private readonly TcpListener listener;
+        private readonly List<TcpClient> clients = new List<TcpClient>();
         private readonly string name;
 
         protected TcpDevice(string name, int port)
@@ -30,6 +32,7 @@ namespace Stubs
         public void Stop()
         {
             listener.Stop();
+            lock (clients) clients.ForEach(c => c.Close());
         }
 
         protected abstract void Serve(NetworkStream stream);
@@ -103,6 +106,7 @@ namespace Stubs
                 {
                     return;
                 }
+                lock (clients) clients.Add(client);
                 new Thread(() =>
                 {
                     try

@@ -44,6 +44,17 @@ namespace KapiKart.Tests
                 Assert.Equal("", hotel.CardNo(firstGuest));
                 Assert.Equal("", hotel.CardNo(secondGuest));
                 Assert.Equal("00000003", hotel.CardNo(otherRes));
+
+                encoder.Stop();
+                hotel.Encoder = new BrasscoEncoder(hotel.EncoderPort);
+                // The first request goes out on the dropped connection unanswered, the next one fails to go out and is
+                // reported; then the encoder is connected to again and the first one is sent there.
+                var afterRestart = hotel.Cmd(6, "CIN", "101", resId: 501);
+                var notSent = hotel.Cmd(7, "CIN", "103", resId: 503);
+                Assert.True(hotel.WaitDone(150), hotel.Log);
+                Assert.Equal("OK", hotel.Response(afterRestart));
+                Assert.Equal("00000001", hotel.CardNo(firstGuest));
+                Assert.StartsWith("Beklenmedik bir hata oluştu.Hata içeriği: ", hotel.Response(notSent));
             }
         }
     }

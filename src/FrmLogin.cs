@@ -7,7 +7,7 @@ namespace KapiKart
 {
     public partial class FrmLogin : Form
     {
-        public bool t = false;
+        public bool confirmed = false;
         public string Tenant = "";
         public string user = "";
         public string password = "";
@@ -37,7 +37,7 @@ namespace KapiKart
             user = txtUser.Text;
             password = txtPassword.Text;
             deviceId = txtDeviceId.Text;
-            t = true;
+            confirmed = true;
             Close();
         }
 

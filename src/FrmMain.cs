@@ -198,7 +198,7 @@ namespace KapiKart
             while (true)
             {
 
-                JObject checkoutResult = new JObject();
+                JObject commandResult = new JObject();
                 int i = 0;
 
                 try
@@ -209,7 +209,7 @@ namespace KapiKart
                 #region Tarama
                     string Data = "";
 
-                    bool isAccessTokenherror = false;
+                    bool isAccessTokenError = false;
 
                     WaitMode = "4";
                         if (WaitMode != null || WaitMode != "")
@@ -225,9 +225,9 @@ namespace KapiKart
                                           ""LoginToken"":""" + loginToken + @"""}");
 
 
-                            isAccessTokenherror = Data == "401" || Data.Contains("not found")|| Data.Contains("LoginToken")  || (!(Data.StartsWith("{") && Data.EndsWith("}")) || Data== "LoginToken is invalid");
+                            isAccessTokenError = Data == "401" || Data.Contains("not found")|| Data.Contains("LoginToken")  || (!(Data.StartsWith("{") && Data.EndsWith("}")) || Data== "LoginToken is invalid");
 
-                            if (isAccessTokenherror)
+                            if (isAccessTokenError)
                             {
                                 AddLog("Lütfen bekleyin. LoginToken yenileniyor...");
                                 login(HotelId, UserCode, Password);
@@ -249,19 +249,19 @@ namespace KapiKart
                             }
                         }
 
-                    checkoutResult = JObject.Parse(Data);
+                    commandResult = JObject.Parse(Data);
 
-                    if (checkoutResult == null)
+                    if (commandResult == null)
                     {
                         continue;
                     }
 
-                    if (checkoutResult.Count == 0)
+                    if (commandResult.Count == 0)
                     {
                         continue;
                     }
 
-                    var maxDataRow = checkoutResult["TotalCount"];
+                    var maxDataRow = commandResult["TotalCount"];
                     if ((int)maxDataRow == 0)
                     {
                         continue;
@@ -273,36 +273,36 @@ namespace KapiKart
 
                     while (i <= (int)maxDataRow-1)
                     {
-                        if (((checkoutResult["ResultSets"][0][i]["KEYCOUNT"])).ToString() == null || ((checkoutResult["ResultSets"][0][i]["KEYCOUNT"])).ToString() == "")
+                        if (((commandResult["ResultSets"][0][i]["KEYCOUNT"])).ToString() == null || ((commandResult["ResultSets"][0][i]["KEYCOUNT"])).ToString() == "")
                         {
                             KEYCOUNTDEGERI = 1;
                         }
                         else
                         {
-                            KEYCOUNTDEGERI = Convert.ToInt32(((checkoutResult["ResultSets"][0][i]["KEYCOUNT"])).ToString());
+                            KEYCOUNTDEGERI = Convert.ToInt32(((commandResult["ResultSets"][0][i]["KEYCOUNT"])).ToString());
                         }
 
-                        string Cmd = ((checkoutResult["ResultSets"][0][i]["CMD"])).ToString();
-                        string CmdType = ((checkoutResult["ResultSets"][0][i]["CMDTYPE"])).ToString();
+                        string Cmd = ((commandResult["ResultSets"][0][i]["CMD"])).ToString();
+                        string CmdType = ((commandResult["ResultSets"][0][i]["CMDTYPE"])).ToString();
 
                         if (CmdType == "CIN")
                         {                            
-                            zentatorDoorLock.CardWrite(checkoutResult, i, false);
+                            zentatorDoorLock.CardWrite(commandResult, i, false);
                             Thread.Sleep(2000);
                         }
 
                         else if (CmdType == "COPYCARD" || CmdType == "COPY")
                         {
-                            zentatorDoorLock.CardCopy(checkoutResult, i);
+                            zentatorDoorLock.CardCopy(commandResult, i);
                         }                        
 
                         else if (CmdType == "DELETECARD")
                         {
-                            zentatorDoorLock.CardDelete(checkoutResult, i);
+                            zentatorDoorLock.CardDelete(commandResult, i);
                         }
                         else if (CmdType == "READCARD")
                         {
-                            zentatorDoorLock.CardRead(checkoutResult, i);
+                            zentatorDoorLock.CardRead(commandResult, i);
                         }
                         i++;
                     }
@@ -319,7 +319,7 @@ namespace KapiKart
                         message = message.Substring(0, 499);
                     }
 
-                    var hataliSatir = checkoutResult["ResultSets"]?[0]?[i];
+                    var hataliSatir = commandResult["ResultSets"]?[0]?[i];
                     if (hataliSatir != null)
                     {
                         Hotel_Interface_Cmd_Update(hataliSatir["ID"]?.ToString(), 1.ToString(), HotelId, message, loginToken);
@@ -544,7 +544,7 @@ namespace KapiKart
 
             var frmLogin = new FrmLogin();
             frmLogin.ShowDialog();
-            if (frmLogin.t == false)
+            if (frmLogin.confirmed == false)
             {
                 Close();
                 Application.Exit();

@@ -353,16 +353,16 @@ namespace KapiKart.Models
             {
                 DateTime cinDate = DateTime.Parse(obj["ResultSets"][0][K]["CIN"].ToString());
                 AddLog("cinDate: " + cinDate.ToString(), (TextBox)WriteLog);
-                string cin = "";
+                string lockNo = "";
 
                 DateTime coutDate = DateTime.Parse(obj["ResultSets"][0][K]["COUT"].ToString());
                 AddLog("coutDate: " + coutDate.ToString(), (TextBox)WriteLog);
 
-                cin = obj["ResultSets"][0][K]["LOCKNO"].ToString();
-                AddLog("IslenecekOdano: " + cin, (TextBox)WriteLog);
+                lockNo = obj["ResultSets"][0][K]["LOCKNO"].ToString();
+                AddLog("IslenecekOdano: " + lockNo, (TextBox)WriteLog);
                 string _getRoomNo = obj["ResultSets"][0][K]["ROOMNO"].ToString();
                 string _getKeyType, _getRoomType = "";
-                int iRecord, BakInfo = getLockType;
+                int iRecord, lockType = getLockType;
 
                 _getRoomType = "";
                 string cDate = string.Format("{0:yyyyMMddHHmm}", cinDate);
@@ -378,7 +378,7 @@ namespace KapiKart.Models
                 _getKeyType =
                         _getKeyType + "11111111" + _getRoomNo + outDate + cDate + loopNo + "0000000000000000000000000000000000000000000";
                 Buff = Str.GetBytes(_getKeyType);
-                iRecord = st_wrkeycard(BakInfo, Buff);
+                iRecord = st_wrkeycard(lockType, Buff);
                 if (iRecord == 0)
                     AddLog("Write data:" + _getKeyType, (TextBox)WriteLog);
                 string ret = ShowWrInfo(iRecord);

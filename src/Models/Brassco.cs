@@ -78,10 +78,10 @@ namespace KapiKart.Models
             string GuestName = obj["ResultSets"][0][K]["GUESTNAME"].ToString();
             string RoomNo = obj["ResultSets"][0][K]["ROOMNO"].ToString();
             DateTime cinDate = DateTime.Parse(obj["ResultSets"][0][K]["CIN"].ToString());
-            string cinXP = cinDate.ToString("yyyy.MM.dd HH:mm");
+            string checkInTime = cinDate.ToString("yyyy.MM.dd HH:mm");
 
-            DateTime outGestDate = DateTime.Parse(obj["ResultSets"][0][K]["COUT"].ToString());
-            string checkOutTime = outGestDate.ToString("yyyy.MM.dd HH:mm");
+            DateTime outGuestDate = DateTime.Parse(obj["ResultSets"][0][K]["COUT"].ToString());
+            string checkOutTime = outGuestDate.ToString("yyyy.MM.dd HH:mm");
             ResId = obj["ResultSets"][0][K]["RESID"].ToString();
             CmdId = obj["ResultSets"][0][K]["ID"].ToString();
 
@@ -102,7 +102,7 @@ namespace KapiKart.Models
 
             _startCmd += "<" + GuestName + ">";
             _startCmd += "<" + RoomNo + ">";
-            _startCmd += "<" + cinXP + ">";
+            _startCmd += "<" + checkInTime + ">";
             _startCmd += "<" + checkOutTime + ">" + "<" + ReadExeIni(HotelId, "EASYPMS", "Kapi Kart", "Ic Kilit Durumu", "1") + ">" + "<" + ReadExeIni(HotelId, "EASYPMS", "Kapi Kart", "Ortak Kapilar", "1-2-3-4") + ">";
             _startCmd = "<START>" + _startCmd + "<END>";
 
@@ -390,14 +390,14 @@ namespace KapiKart.Models
             {
                 return;
             }
-            JToken f = jo["TotalCount"];
-            if ((int)f == 0)
+            JToken totalCount = jo["TotalCount"];
+            if ((int)totalCount == 0)
             {
                 return;
             }
 
             string _getJson = "";
-            for (int i = 0; i <= (int)f - 1; i++)
+            for (int i = 0; i <= (int)totalCount - 1; i++)
             {
                 if (delete)
                 {

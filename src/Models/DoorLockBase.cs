@@ -51,13 +51,13 @@ namespace KapiKart.Models
         {
             string responseFromServer = null;
 
-            var enprie = Url;
+            var endpoint = Url;
 
-            if (enprie == "" || enprie == null)
+            if (endpoint == "" || endpoint == null)
             {
-                enprie = ENDPOINTURL;
+                endpoint = ENDPOINTURL;
             }
-            if (enprie.StartsWith("https"))
+            if (endpoint.StartsWith("https"))
             {
                 ServicePointManager.Expect100Continue = true;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -66,10 +66,10 @@ namespace KapiKart.Models
 
             Thread.Sleep(1000);
 
-            WebRequest request = WebRequest.Create(enprie);
+            WebRequest request = WebRequest.Create(endpoint);
 
             HttpWebRequest webrequest = (HttpWebRequest)request;
-            webrequest.Host = enprie.Replace("https://", "").Replace("http://", "").Split('/')[0];
+            webrequest.Host = endpoint.Replace("https://", "").Replace("http://", "").Split('/')[0];
 
             if (Headers != null)
             {

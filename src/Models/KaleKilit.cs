@@ -92,7 +92,7 @@ namespace KapiKart.Models
         private byte[] CoDate = new byte[11];
         private byte[] Buffer6 = new byte[8];
         private byte[] CardNumber = new byte[7];
-        private Int16[] numArray = new Int16[7];
+        private Int16[] PubDoor = new Int16[7];
         private string CinStr = "";
         private string CoutStr = "";
         private byte[] StartTime = new byte[12];
@@ -706,7 +706,7 @@ namespace KapiKart.Models
 
                 for (i = 0; i < 7; i++)
                 {
-                    numArray[i] = 0;
+                    PubDoor[i] = 0;
                 }
 
                 for (i = 0; i < 7; i++)
@@ -729,7 +729,7 @@ namespace KapiKart.Models
                 }
 
 
-                RtCode = LV3_IssueGuestCard(RoomNumber, Buffer2, numArray, Buffer3, CinStr, CoutStr, Buffer6, 0);
+                RtCode = LV3_IssueGuestCard(RoomNumber, Buffer2, PubDoor, Buffer3, CinStr, CoutStr, Buffer6, 0);
                 Int32 Sn, Sl;
                 string d, x;
                 d = "";
@@ -863,7 +863,7 @@ namespace KapiKart.Models
             byte CardType;
             byte[] CardInfoChr;
             string[] arr;
-            string xd;
+            string infoText;
             string[] Arr;
 
             CardInfo = new Char[16];
@@ -891,12 +891,12 @@ namespace KapiKart.Models
                 {
                     LV3_BeepOk();
 
-                    xd = Encoding.Default.GetString(CardInfoChr);
-                    arr = xd.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                    infoText = Encoding.Default.GetString(CardInfoChr);
+                    arr = infoText.Split(new string[] { "\r\n" }, StringSplitOptions.None);
 
-                    if ((xd).Contains("Blank"))
+                    if ((infoText).Contains("Blank"))
                     {
-                        System.Windows.Forms.MessageBox.Show(xd);
+                        System.Windows.Forms.MessageBox.Show(infoText);
                         return;
                     }
                     Dictionary<string, string> dict = new Dictionary<string, string>();
@@ -964,8 +964,8 @@ namespace KapiKart.Models
                     }
 
                     RetVal = obj["ResultSets"][0][0]["ROOMNO"].ToString();
-                    xd = "Oda No: " + RetVal + "\r\n------------------\r\nCheckIn Time: " + Baslangic + "\r\n------------------\r\nCheckOut Time:" + Bitis + "\r\n------------------\r\nLock No: " + OdaNo;
-                    System.Windows.Forms.MessageBox.Show(xd);
+                    infoText = "Oda No: " + RetVal + "\r\n------------------\r\nCheckIn Time: " + Baslangic + "\r\n------------------\r\nCheckOut Time:" + Bitis + "\r\n------------------\r\nLock No: " + OdaNo;
+                    System.Windows.Forms.MessageBox.Show(infoText);
                     
                     System.Threading.Thread.Sleep(1000);
                 }

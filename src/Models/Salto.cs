@@ -143,7 +143,7 @@ namespace KapiKart.Models
             DateTime CIN = DateTime.Parse(obj["ResultSets"][0][K]["CIN"].ToString());
             DateTime COUT = DateTime.Parse(obj["ResultSets"][0][K]["COUT"].ToString());
             string roomNo = obj["ResultSets"][0][K]["ROOMNO"].ToString();
-            string interfcesName = obj["ResultSets"][0][K]["INTERFACENAME"].ToString();
+            string interfaceName = obj["ResultSets"][0][K]["INTERFACENAME"].ToString();
             string CMD = obj["ResultSets"][0][K]["CMD"].ToString();
             string CMDTYPE = obj["ResultSets"][0][K]["CMDTYPE"].ToString();
             cinMonth = CIN.Month.ToString();
@@ -211,7 +211,7 @@ namespace KapiKart.Models
             else
             {
                 res = SendText(Client, CinCmd(CardCopy, roomNo, cinHour + cinMinute,
-                coutHour + coutMinute, this.CinStr, this.CoutStr, interfcesName, CMD, this.IslenecekAnahtarSayisi.ToString(), CMDTYPE));
+                coutHour + coutMinute, this.CinStr, this.CoutStr, interfaceName, CMD, this.IslenecekAnahtarSayisi.ToString(), CMDTYPE));
 
                 res = res.Replace('³', '|');
 
@@ -494,8 +494,8 @@ namespace KapiKart.Models
             }
             else
             {
-                dynamic wea = JObject.Parse(jsonstring);
-                string mesaj = wea.Message ?? "";
+                dynamic result = JObject.Parse(jsonstring);
+                string mesaj = result.Message ?? "";
                 AddLog("Cin Error Message: " + mesaj, (TextBox)WriteLog);
                 AddLog("Cin Error Content: " + jsonstring, (TextBox)WriteLog);
                 AddLog("SaltoWebServiceAdress: " + SaltoWebServiceAdress,(TextBox)WriteLog);
@@ -536,9 +536,9 @@ namespace KapiKart.Models
             }
             else
             {
-                dynamic wea = JObject.Parse(jsonstring);
+                dynamic result = JObject.Parse(jsonstring);
 
-                string mesaj = wea.Message ?? "";
+                string mesaj = result.Message ?? "";
                 AddLog("SaltoWebService Error:" + mesaj, (TextBox)WriteLog);
                 AddLog("Cout Error:" + jsonstring, (TextBox)WriteLog);
                 AddLog("SaltoWebServiceAdress: " + SaltoWebServiceAdress,(TextBox)WriteLog);
@@ -568,12 +568,12 @@ namespace KapiKart.Models
 
             string ConnectionString = post(posJsonData, null, this.SaltoWebServiceConnectAdress , "application/x-www-form-urlencoded");
 
-            dynamic wea = JObject.Parse(ConnectionString);
+            dynamic result = JObject.Parse(ConnectionString);
 
-            access_token = wea.access_token;
-            refresh_token = wea.refresh_token;
-            expires_in = wea.expires_in;
-            token_type = wea.token_type;
+            access_token = result.access_token;
+            refresh_token = result.refresh_token;
+            expires_in = result.expires_in;
+            token_type = result.token_type;
 
             if(access_token != null && refresh_token != null)
             {

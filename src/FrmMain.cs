@@ -108,7 +108,7 @@ namespace KapiKart
             Cmd = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Okuma Komutu", "|RC|P|T|3|RP|");
             Cmd = Cmd.Replace("[CLIENTID]", ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Client ID", "1"));
 
-            Cmd = (Cmd.Replace('|','³')) + "\x0003";
+            Cmd = Cmd.Replace('|','³') + "\x0003";
 
             return Cmd;
         }
@@ -273,17 +273,17 @@ namespace KapiKart
 
                     while (i <= (int)maxDataRow-1)
                     {
-                        if (((commandResult["ResultSets"][0][i]["KEYCOUNT"])).ToString() == null || ((commandResult["ResultSets"][0][i]["KEYCOUNT"])).ToString() == "")
+                        if (commandResult["ResultSets"][0][i]["KEYCOUNT"].ToString() == null || commandResult["ResultSets"][0][i]["KEYCOUNT"].ToString() == "")
                         {
                             KEYCOUNTDEGERI = 1;
                         }
                         else
                         {
-                            KEYCOUNTDEGERI = Convert.ToInt32(((commandResult["ResultSets"][0][i]["KEYCOUNT"])).ToString());
+                            KEYCOUNTDEGERI = Convert.ToInt32(commandResult["ResultSets"][0][i]["KEYCOUNT"].ToString());
                         }
 
-                        string Cmd = ((commandResult["ResultSets"][0][i]["CMD"])).ToString();
-                        string CmdType = ((commandResult["ResultSets"][0][i]["CMDTYPE"])).ToString();
+                        string Cmd = commandResult["ResultSets"][0][i]["CMD"].ToString();
+                        string CmdType = commandResult["ResultSets"][0][i]["CMDTYPE"].ToString();
 
                         if (CmdType == "CIN")
                         {                            
@@ -433,11 +433,11 @@ namespace KapiKart
 
 
             JArray returnResult = JArray.Parse(data);
-            if (((returnResult[0][0]["CURRENTVALUE"])).ToString()=="")
+            if (returnResult[0][0]["CURRENTVALUE"].ToString()=="")
             {
                 return DEFAULTVALUE;
             }
-            return ((returnResult[0][0]["CURRENTVALUE"])).ToString();
+            return returnResult[0][0]["CURRENTVALUE"].ToString();
         }
         #endregion
 
@@ -617,7 +617,7 @@ namespace KapiKart
             }
             else
             {
-                MessageBox.Show("Kart bilgisi silinemedi. Nedeni: " + ((object)response["Message"])?.ToString(),"ZentatorKapıKart", MessageBoxButtons.OK);
+                MessageBox.Show("Kart bilgisi silinemedi. Nedeni: " + response["Message"]?.ToString(),"ZentatorKapıKart", MessageBoxButtons.OK);
             }
             }
         }
@@ -667,14 +667,14 @@ namespace KapiKart
             {
                 if (DGVGuests.SelectedRows.Count > 0)
                 {
-                    txtOdaNo.Text = ((DGVGuests.SelectedRows[0].Cells[0]).Value?.ToString())??"";
-                    txtSiraNo.Text = ((DGVGuests.SelectedRows[0].Cells[1]).Value?.ToString())??"";
-                    txtGuestName.Text = ((DGVGuests.SelectedRows[0].Cells[2]).Value?.ToString()) ?? "";
-                    txtCIN.Text = (((DGVGuests.SelectedRows[0].Cells[3]).Value?.ToString()) ?? "").PadRight(10).Substring(0,10).Trim();
-                    txtCOUT.Text = (((DGVGuests.SelectedRows[0].Cells[4]).Value?.ToString()) ?? "").PadRight(10).Substring(0, 10).Trim();
-                    txtCINTIME.Text = ((DGVGuests.SelectedRows[0].Cells[5]).Value?.ToString()) ?? "";
-                    txtCOUTTIME.Text = ((DGVGuests.SelectedRows[0].Cells[6]).Value?.ToString()) ?? "";
-                    txtKarNo.Text = ((DGVGuests.SelectedRows[0].Cells[7]).Value?.ToString()) ?? "";
+                    txtOdaNo.Text = DGVGuests.SelectedRows[0].Cells[0].Value?.ToString()??"";
+                    txtSiraNo.Text = DGVGuests.SelectedRows[0].Cells[1].Value?.ToString()??"";
+                    txtGuestName.Text = DGVGuests.SelectedRows[0].Cells[2].Value?.ToString() ?? "";
+                    txtCIN.Text = (DGVGuests.SelectedRows[0].Cells[3].Value?.ToString() ?? "").PadRight(10).Substring(0,10).Trim();
+                    txtCOUT.Text = (DGVGuests.SelectedRows[0].Cells[4].Value?.ToString() ?? "").PadRight(10).Substring(0, 10).Trim();
+                    txtCINTIME.Text = DGVGuests.SelectedRows[0].Cells[5].Value?.ToString() ?? "";
+                    txtCOUTTIME.Text = DGVGuests.SelectedRows[0].Cells[6].Value?.ToString() ?? "";
+                    txtKarNo.Text = DGVGuests.SelectedRows[0].Cells[7].Value?.ToString() ?? "";
                 }
             }
         }

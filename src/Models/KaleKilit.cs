@@ -110,7 +110,7 @@ namespace KapiKart.Models
                 byte[] Buffer4 = new byte[16];
                 Int16[] ArrSmallInt0_7 = new Int16[7];
 
-                PortNo = (Int16)Convert.ToInt16(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Com Port Number", "5"));
+                PortNo = Convert.ToInt16(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Com Port Number", "5"));
                 AddLog("Port No: " + PortNo.ToString(), (TextBox)WriteLog);
 
                 RtCode = LV3_InitializeSystem(PortNo);
@@ -530,13 +530,13 @@ namespace KapiKart.Models
                                      "\"SelectAfterUpdate\": [\"HOTELID\"],                       \r\n" +
                                      "\"LoginToken\":\"" + loginToken + "\"}", null, "", "application/json");
             JObject Obj = JObject.Parse(d);
-            if (((bool)Obj["Success"] == true))
+            if ((bool)Obj["Success"] == true)
             {
                 AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + "  Nolu oda için kart durumu(cmd) güncellendi", (TextBox)WriteLog);
             }
             else
             {
-                AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + " Nolu oda için kart durumu(cmd) güncellenemedi. Nedeni: " + (Obj["Message"])?.ToString(), (TextBox)WriteLog);
+                AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + " Nolu oda için kart durumu(cmd) güncellenemedi. Nedeni: " + Obj["Message"]?.ToString(), (TextBox)WriteLog);
             }
 
 
@@ -597,7 +597,7 @@ namespace KapiKart.Models
                 AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + " Nolu Oda Kapı Kilit Oda Tanımlarında Yok! ", (TextBox)WriteLog);
                 Hotel_InterFace_Cmd_Update(obj, K);
             }
-            else if ((IslenecekOdano == ""))
+            else if (IslenecekOdano == "")
             {
                 AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + " Nolu Oda Kapı Kilit Oda Tanımlarında Yok! ", (TextBox)WriteLog);
                 Hotel_InterFace_Cmd_Update(obj, K);
@@ -613,7 +613,7 @@ namespace KapiKart.Models
                     RoomNumber[0] = (byte)Int32.Parse(IslenecekOdano[0].ToString());
                     RoomNumber[1] = (byte)Int32.Parse(IslenecekOdano[1].ToString());
                     RoomNumber[2] = (byte)Int32.Parse(IslenecekOdano[2].ToString());
-                    RoomNumber[3] = (byte)Int32.Parse(IslenecekOdano.Substring(3, 2).ToString());
+                    RoomNumber[3] = (byte)Int32.Parse(IslenecekOdano.Substring(3, 2));
                 }
                 else
                 {
@@ -753,13 +753,13 @@ namespace KapiKart.Models
                                       "\"LoginToken\":\"" + loginToken + "\"}", null, "", "application/json");
                     JObject Obj = JObject.Parse(x);
 
-                    if (((bool)Obj["Success"] == true))
+                    if ((bool)Obj["Success"] == true)
                     {
                         AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + "  Nolu oda için kart bilgisi güncellendi", (TextBox)WriteLog);
                     }
                     else
                     {
-                        AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + " Nolu oda için kart bilgisi güncellenemedi. Nedeni: " + (Obj["Message"])?.ToString(), (TextBox)WriteLog);
+                        AddLog(obj["ResultSets"][0][K]["ROOMNO"].ToString() + " Nolu oda için kart bilgisi güncellenemedi. Nedeni: " + Obj["Message"]?.ToString(), (TextBox)WriteLog);
                     }
 
 
@@ -874,7 +874,7 @@ namespace KapiKart.Models
             CardInfoChr = new byte[5000];
             try
             {
-                if (!(Baglandi))
+                if (!Baglandi)
                 {
                     Connect();
                 }
@@ -894,7 +894,7 @@ namespace KapiKart.Models
                     infoText = Encoding.Default.GetString(CardInfoChr);
                     arr = infoText.Split(new string[] { "\r\n" }, StringSplitOptions.None);
 
-                    if ((infoText).Contains("Blank"))
+                    if (infoText.Contains("Blank"))
                     {
                         System.Windows.Forms.MessageBox.Show(infoText);
                         return;

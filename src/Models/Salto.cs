@@ -218,7 +218,7 @@ namespace KapiKart.Models
                 string[] Answer = res.Split('|');
 
                 bool ResponseIfAny = Answer.Count() > 3 && res != null || 
-                    (res == ((char)6).ToString()) || Answer[0] == "\x06";
+                    (res == "\x06") || Answer[0] == "\x06";
                 string CmdId = "";
                 CmdId = obj["ResultSets"][0][K]["ID"].ToString();
 
@@ -342,11 +342,11 @@ namespace KapiKart.Models
                     }
 
                 }
-                command.Add((byte)3);
+                command.Add(3);
 
                 command.Add(Lrc(command.ToArray()));
 
-                command.Insert(0, (byte)2);
+                command.Insert(0, 2);
 
                 AddLog("CMD= " + CinCommand, (TextBox)WriteLog);
                 return command.ToArray();
@@ -450,7 +450,7 @@ namespace KapiKart.Models
             var Token = access_token;
             headers.Add("Authorization", "Bearer " + Token);
 
-            if ((this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == "")){
+            if (this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == ""){
                 this.SaltoWebServiceAdress = ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", "http://192.168.1.10:8100");
             }
             SaltoWebServiceCinAdress = this.SaltoWebServiceAdress + "/rpc/DoHotelCheckInByJustINMobile";
@@ -506,7 +506,7 @@ namespace KapiKart.Models
 
         public void SaltoPhoneCout(string RoomNo, string CmdId)
         {
-            if ((this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == ""))
+            if (this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == "")
             {
                 this.SaltoWebServiceAdress = ReadExeIni(HotelId, "EASYPMS", "DOORLOCK",  "Salto Web Service Url", "http://192.168.1.10:8100");
             }
@@ -549,7 +549,7 @@ namespace KapiKart.Models
 
         public bool SaltoWebServiceConnect(string UserName, string Password)
         {
-            if ((this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == ""))
+            if (this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == "")
             {
                 this.SaltoWebServiceAdress = ReadExeIni(HotelId, "EASYPMS","DOORLOCK", "Salto Web Service Url", "http://192.168.1.10:8100");
             }
@@ -589,7 +589,7 @@ namespace KapiKart.Models
 
         public string SaltoRefreshToken()
         {
-            if ((this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == ""))
+            if (this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == "")
             {
                 this.SaltoWebServiceAdress = ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", "http://192.168.1.10:8100");
             }

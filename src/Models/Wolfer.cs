@@ -72,7 +72,7 @@ namespace KapiKart.Models
                 process.StartInfo.UseShellExecute = false;
                 process.Start();
                 process.Dispose();
-                Hotel_Interface_Cmd_Update(Person_InterfaceId, 1.ToString(), base.HotelId.ToString(), "OK", base.loginToken);
+                Hotel_Interface_Cmd_Update(Person_InterfaceId, 1.ToString(), HotelId, "OK", loginToken);
                 AddLog("Kart Hazırlandı!", (TextBox)WriteLog);
             }
             catch (Exception writeCardException)
@@ -86,7 +86,7 @@ namespace KapiKart.Models
                     {
                         message = message.Substring(0, 499);
                     }
-                    Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), base.HotelId.ToString(), message, base.loginToken);
+                    Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, message, loginToken);
                 }
             }
         }

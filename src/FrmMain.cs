@@ -103,9 +103,7 @@ namespace KapiKart
 
         public string KartOkuCmd()
         {
-            string Cmd = "";
-
-            Cmd = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Okuma Komutu", "|RC|P|T|3|RP|");
+            string Cmd = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Okuma Komutu", "|RC|P|T|3|RP|");
             Cmd = Cmd.Replace("[CLIENTID]", ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Client ID", "1"));
 
             Cmd = Cmd.Replace('|','³') + "\x0003";
@@ -337,10 +335,7 @@ namespace KapiKart
             {
                 return null;
             }
-            var Data = "";
-            var AktifKart = "";
-
-            Data = post(@"{
+            var Data = post(@"{
                           ""Action"":""Select"",
                           ""Object"":""HOTEL_ENCODER_DEVICE"",
                           ""Select"":[""ID"",""IPADRESS""],
@@ -367,9 +362,7 @@ namespace KapiKart
                 return null;
             }
 
-            AktifKart = ((encoderResult["ResultSets"][0][0]["IPADRESS"])).ToString();
-
-            return AktifKart;
+            return encoderResult["ResultSets"][0][0]["IPADRESS"].ToString();
         }
 
         #region HtResNameUpdate
@@ -379,34 +372,24 @@ namespace KapiKart
         /// <param name="LoginToken">Login Token </param>
         public string ResNameUpdate(string ResId, string KartNo, string HotelId, string LoginToken)
         {
-            
-                string Data = "";
-
-                Data = post(@"{
+            return post(@"{
                             ""Action"":""Update"",
                             ""Object"":""RES_NAME"",
                             ""Row"":{""ID"":""" + ResId + @""", ""CARDNO"": """ + KartNo + @""",""HOTELID"": """ + HotelId + @"""},
                             ""SelectAfterUpdate"": [""HOTELID""],                       
                             ""LoginToken"":""" + LoginToken + @"""}");
-
-            return Data;
         }
         #endregion
 
 
         public string Hotel_Interface_Cmd_Update(string Id, string success, string HotelId, string message, string LoginToken)
         {
-            
-                string Data = "";
-
-                Data = post(@"{
+            return post(@"{
                            ""Action"":""Update"",
                            ""Object"":""HOTEL_INTERFACE_CMD"",
                            ""Row"":{""ID"":" + JsonConvert.ToString(Id) + @", ""SUCCESS"": " + JsonConvert.ToString(success) + @",""HOTELID"": " + JsonConvert.ToString(HotelId) + @",""RESPONSE"": " + JsonConvert.ToString(message) + @"},
                            ""SelectAfterUpdate"": [""HOTELID""],                       
                            ""LoginToken"":""" + LoginToken + @"""}");
-
-            return Data;
         }
 
         public void AddLog(string txt)
@@ -595,8 +578,7 @@ namespace KapiKart
         public void KartNoSil(string Kartno="")
         {
             if ((txtKarNo.Text == "")&&(Kartno=="")) return;
-            DialogResult dialogResult = DialogResult.None;
-            dialogResult = MessageBox.Show("Odanın kart numarası silenecek. Emin misiniz?", "ZentatorKapıKart", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
+            DialogResult dialogResult = MessageBox.Show("Odanın kart numarası silenecek. Emin misiniz?", "ZentatorKapıKart", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
 
             if (dialogResult == DialogResult.Yes)
             {

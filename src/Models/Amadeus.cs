@@ -159,10 +159,7 @@ namespace KapiKart.Models
                 IslenecekAnahtarSayisi = int.TryParse(obj["ResultSets"][0][K]["KEYCOUNT"].ToString(), out keyCount) ? keyCount : 1;
             }
 
-            string DoorLockResponse;
-            
-
-            DoorLockResponse = SendText(Client, CinCmd(CardCopy, RoomNo, cinHour + cinMinute, coutHour + coutMinute, CinStr, CoutStr, DeviceId, Command, IslenecekAnahtarSayisi.ToString(), CommandType));
+            string DoorLockResponse = SendText(Client, CinCmd(CardCopy, RoomNo, cinHour + cinMinute, coutHour + coutMinute, CinStr, CoutStr, DeviceId, Command, IslenecekAnahtarSayisi.ToString(), CommandType));
 
             DoorLockResponse = DoorLockResponse.Replace('³', '|');
 
@@ -171,9 +168,7 @@ namespace KapiKart.Models
             bool SuccessFlag = (DoorResponseArr.Count() > 3 && DoorLockResponse != null)
                 || (DoorLockResponse == '\x06'.ToString()) || (DoorResponseArr[0] == '\x06'.ToString());
 
-            string id = "";
-
-            id = obj["ResultSets"][0][K]["ID"].ToString();
+            string id = obj["ResultSets"][0][K]["ID"].ToString();
 
             if (SuccessFlag)
             {
@@ -260,8 +255,7 @@ namespace KapiKart.Models
         }
         public byte[] CinCmd(bool CopyCard = false, string LOdaNO = "", string cintime = "", string couttime = "", string cindate = "", string coutdate = "", string DeviceId = "", string Cmd = "", string KeyCount = "", string cmdtype = "")
         {
-            string result = "";
-            result = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Yazma Komutu", "|CN|[CLIENTID]||[ODANO]||||6|||[COUT]||||");
+            string result = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Yazma Komutu", "|CN|[CLIENTID]||[ODANO]||||6|||[COUT]||||");
 
             try
             {

@@ -250,8 +250,7 @@ namespace KapiKart.Models
             try
             {
                 int cardKind = getLckCardType();
-                int BakInfo = 0;
-                BakInfo = st_cancelkey(cardKind, 15);
+                int BakInfo = st_cancelkey(cardKind, 15);
                 AddLog(ShowWrInfo(BakInfo), (TextBox)WriteLog);
                 Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), 1.ToString(), HotelId, BakInfo == 0 ? "OK" : ShowWrInfo(BakInfo), loginToken);
             }
@@ -342,9 +341,7 @@ namespace KapiKart.Models
 
         private int getLckCardType()
         {
-            int cardKind = 7;
-            cardKind = Convert.ToInt32(ReadExeIni(HotelId, "EASYPMS", "Kapı Kilit", "Bonwin Lock Card Type", "7").Trim());
-            return cardKind;
+            return Convert.ToInt32(ReadExeIni(HotelId, "EASYPMS", "Kapı Kilit", "Bonwin Lock Card Type", "7").Trim());
         }
 
         public void CardWrite(JObject obj, int K, bool CardCopy)
@@ -353,18 +350,15 @@ namespace KapiKart.Models
             {
                 DateTime cinDate = DateTime.Parse(obj["ResultSets"][0][K]["CIN"].ToString());
                 AddLog("cinDate: " + cinDate.ToString(), (TextBox)WriteLog);
-                string lockNo = "";
-
                 DateTime coutDate = DateTime.Parse(obj["ResultSets"][0][K]["COUT"].ToString());
                 AddLog("coutDate: " + coutDate.ToString(), (TextBox)WriteLog);
 
-                lockNo = obj["ResultSets"][0][K]["LOCKNO"].ToString();
+                string lockNo = obj["ResultSets"][0][K]["LOCKNO"].ToString();
                 AddLog("IslenecekOdano: " + lockNo, (TextBox)WriteLog);
                 string _getRoomNo = obj["ResultSets"][0][K]["ROOMNO"].ToString();
-                string _getKeyType, _getRoomType = "";
+                string _getKeyType;
                 int iRecord, lockType = getLockType;
 
-                _getRoomType = "";
                 string cDate = string.Format("{0:yyyyMMddHHmm}", cinDate);
                 string outDate = string.Format("{0:yyyyMMdd}", coutDate) + "1200";
                 string loopNo = _getRoomNo;

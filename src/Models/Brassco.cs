@@ -259,8 +259,7 @@ namespace KapiKart.Models
                     }
                 if (s.Contains("<CHECKIN><OK>"))
                 {
-                    string newCardStr = "";
-                    newCardStr = s.Replace("<CHECKIN><OK>", "");
+                    string newCardStr = s.Replace("<CHECKIN><OK>", "");
                     newCardStr = newCardStr.Replace("<CHECKIN<OK", "");
                     newCardStr = newCardStr.Replace("CHECKIN", "");
                     newCardStr = newCardStr.Replace("OK", "");
@@ -277,8 +276,7 @@ namespace KapiKart.Models
                 }
                 if (s.Contains("<COPY><OK>"))
                 {
-                    string cstr = "";
-                    cstr = s.Replace("<COPY><OK>", "");
+                    string cstr = s.Replace("<COPY><OK>", "");
                     cstr = cstr.Replace("<COPY<OK", "");
                     cstr = cstr.Replace("COPY", "");
                     cstr = cstr.Replace("OK", "");
@@ -343,7 +341,6 @@ namespace KapiKart.Models
                     }
 
                     MessageBox.Show(st);
-                    sayac = 0;
                     AddLog("Read Card No: " + rdStr, (TextBox)WriteLog);
                     if (rdStr != "")
                     {
@@ -361,18 +358,6 @@ namespace KapiKart.Models
 
         public void UpdateResName(string ResId, string CardNO, bool delete = false)
         {
-            string _selectStr = "";
-            string _SetStr = "";
-            if (!delete)
-            {
-                _selectStr = "RESID";
-                _SetStr = ResId;
-            }
-            else
-            {
-                _selectStr = "CARDNO";
-                _SetStr = CardNO;
-            }
             string _getSELECTJson = post(@"{""Action"":""Select"",
                 ""Object"":""RES_NAME"",
                 ""Select"":[""ID"",""RESID"",""CARDNO""],

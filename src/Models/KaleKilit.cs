@@ -105,7 +105,6 @@ namespace KapiKart.Models
                 Int16 RtCode;
                 Int16 PortNo = 0, j = 0, k = 0, m = 0;
                 String RegCode;
-                byte[] Buffer0 = new byte[7];
                 char[] RegChr = new char[16];
                 byte[] Buffer4 = new byte[16];
                 Int16[] ArrSmallInt0_7 = new Int16[7];
@@ -489,8 +488,6 @@ namespace KapiKart.Models
         {
             var Sonuc = "";
 
-            Sonuc = "";
-
             if ((HataFonksiyon == "MakeCardOpenPort") && (HataKodu == -2)) Sonuc += "Cihaza Bağlanılamadı!";
 
             if ((HataFonksiyon == "ReadRom") && (HataKodu == -3)) Sonuc += "Cihazda Kart Yok!";
@@ -730,10 +727,6 @@ namespace KapiKart.Models
 
 
                 RtCode = LV3_IssueGuestCard(RoomNumber, Buffer2, PubDoor, Buffer3, CinStr, CoutStr, Buffer6, 0);
-                Int32 Sn, Sl;
-                string d, x;
-                d = "";
-                x = "";
                 if (RtCode != 0)
                 {
 
@@ -745,7 +738,7 @@ namespace KapiKart.Models
                     LV3_BeepOk();
 
 
-                    x = post("{\r\n" +
+                    string x = post("{\r\n" +
                                       "\"Action\":\"Update\",\r\n" +
                                       "\"Object\":\"RES_NAME\",\r\n" +
                                       "\"Row\":{\"ID\":\"" + obj["ResultSets"][0][K]["RESID"].ToString() + "\", \"CARDNO\": \"" + KartNo + "\",\"HOTELID\": \"" + HotelId.ToString() + "\"},\r\n" +
@@ -828,7 +821,7 @@ namespace KapiKart.Models
             }
             catch (Exception ex)
             {
-                var d = Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), "1", HotelId, "Kart Silinirken Hata Oluştu! " + ex.Message, loginToken);
+                Hotel_Interface_Cmd_Update(obj["ResultSets"][0][K]["ID"].ToString(), "1", HotelId, "Kart Silinirken Hata Oluştu! " + ex.Message, loginToken);
 
                 AddLog("Kart Silinirken Hata Oluştu! " + ex.Message, (TextBox)WriteLog);
             }
@@ -842,35 +835,20 @@ namespace KapiKart.Models
         public Boolean Connect()
         {
             AddLog("Cihaz bağlantısı kuruluyor...", (TextBox)WriteLog);
-            Boolean Sonuc;
-            Sonuc = KaleKilit_L3_Baglan();
-            return Sonuc;
+            return KaleKilit_L3_Baglan();
         }
 
 
         public void KartOku()
         {
             short RtCode;
-            string CariDir;
-            string SelectedFileName;
-            string Lang;
-            string TrackName;
-            char[] CardInfo;
             string RetVal;
-            string deger;
-            string tarih;
-            string tarih2;
             byte CardType;
             byte[] CardInfoChr;
             string[] arr;
             string infoText;
-            string[] Arr;
 
-            CardInfo = new Char[16];
             RetVal = "";
-            deger = "";
-            tarih = "";
-            tarih2 = "";
             CardInfoChr = new byte[5000];
             try
             {

@@ -189,7 +189,6 @@ namespace KapiKart.Models
             CoutStr = coutDay + coutMont + coutYear;
 
             string res="";
-            string Resp = "";
 
             if (obj["ResultSets"][0][K]["KEYCOUNT"].ToString() == null || obj["ResultSets"][0][K]["KEYCOUNT"].ToString() =="")
             {
@@ -219,8 +218,7 @@ namespace KapiKart.Models
 
                 bool ResponseIfAny = Answer.Count() > 3 && res != null || 
                     (res == "\x06") || Answer[0] == "\x06";
-                string CmdId = "";
-                CmdId = obj["ResultSets"][0][K]["ID"].ToString();
+                string CmdId = obj["ResultSets"][0][K]["ID"].ToString();
 
                 if (ResponseIfAny)
                 {
@@ -270,9 +268,7 @@ namespace KapiKart.Models
         public byte[] CinCmd(bool CopyCard = false, string LOdaNO = "", string cintime = "",
             string couttime = "", string cindate = "", string coutdate = "", string DeviceId = "", string Cmd = "", string KeyCount = "", string cmdtype = "")
         {
-            string CinCommand = "";
-            string Id = "";
-            CinCommand = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Yazma Komutu", "|CN|[CLIENTID]|E|[ODANO]||||||[CIN]|[COUT]|||||1|"); 
+            string CinCommand = ReadExeIni(HotelId.ToString(), "EASYPMS", "Kapı Kilit", "Kart Yazma Komutu", "|CN|[CLIENTID]|E|[ODANO]||||||[CIN]|[COUT]|||||1|"); 
 
             try
             {
@@ -387,8 +383,6 @@ namespace KapiKart.Models
 
                     if (Client.Connected)
                     {
-                        bool Check = false;
-
                         AddLog("Bağlantı sağlandı. Ip: " + IpAdress + " Port: " + Port, (TextBox)WriteLog);
                     }
                     else
@@ -428,7 +422,6 @@ namespace KapiKart.Models
             CinTime = DateTime.Parse(CinTime).ToString("yyyy-MM-ddTHH:mm") + ":00";
             CoutTime = DateTime.Parse(CoutTime).ToString("yyyy-MM-ddTHH:mm")+":00";
 
-            string Id = CmdId;
             string posJsonData =
                         $@"{{
                         ""arrivalDateTime"": ""{ CinTime}"", 
@@ -447,8 +440,7 @@ namespace KapiKart.Models
 
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
-            var Token = access_token;
-            headers.Add("Authorization", "Bearer " + Token);
+            headers.Add("Authorization", "Bearer " + access_token);
 
             if (this.SaltoWebServiceAdress == null || this.SaltoWebServiceAdress == ""){
                 this.SaltoWebServiceAdress = ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", "http://192.168.1.10:8100");
@@ -490,7 +482,7 @@ namespace KapiKart.Models
             
             if (jsonstring == null || jsonstring == "")
             {
-                Hotel_Interface_Cmd_Update(Id, "1", HotelId, "OK", loginToken);
+                Hotel_Interface_Cmd_Update(CmdId, "1", HotelId, "OK", loginToken);
             }
             else
             {
@@ -500,7 +492,7 @@ namespace KapiKart.Models
                 AddLog("Cin Error Content: " + jsonstring, (TextBox)WriteLog);
                 AddLog("SaltoWebServiceAdress: " + SaltoWebServiceAdress,(TextBox)WriteLog);
                 AddLog("Hata access_token: " + (string.IsNullOrEmpty(access_token) ? "" : "****"), (TextBox)WriteLog);
-                Hotel_Interface_Cmd_Update(Id, "1", HotelId, mesaj, loginToken);
+                Hotel_Interface_Cmd_Update(CmdId, "1", HotelId, mesaj, loginToken);
             }
         }
 
@@ -515,12 +507,10 @@ namespace KapiKart.Models
             SaltoWebServiceConnect("", "");
             Thread.Sleep(2000);
 
-            string Id = CmdId;
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
 
-            var Token = access_token;
-            headers.Add("Authorization", "Bearer " + Token);
+            headers.Add("Authorization", "Bearer " + access_token);
 
             string posJsonData =
                         $@"{{
@@ -532,7 +522,7 @@ namespace KapiKart.Models
             if(jsonstring == null || jsonstring == "")
             {
                 AddLog("Cout İşlemi başarılı", (TextBox)WriteLog);
-                Hotel_Interface_Cmd_Update(Id, "1", HotelId, "OK", loginToken);
+                Hotel_Interface_Cmd_Update(CmdId, "1", HotelId, "OK", loginToken);
             }
             else
             {
@@ -543,7 +533,7 @@ namespace KapiKart.Models
                 AddLog("Cout Error:" + jsonstring, (TextBox)WriteLog);
                 AddLog("SaltoWebServiceAdress: " + SaltoWebServiceAdress,(TextBox)WriteLog);
                 AddLog("Hata access_token: " + (string.IsNullOrEmpty(access_token) ? "" : "****"), (TextBox)WriteLog);
-                Hotel_Interface_Cmd_Update(Id, "1", HotelId, mesaj, loginToken);
+                Hotel_Interface_Cmd_Update(CmdId, "1", HotelId, mesaj, loginToken);
             }
         }
 

@@ -77,9 +77,7 @@ namespace KapiKart.Models
             }
             catch (Exception writeCardException)
             {
-                string message = "";
-                message = "Kart basımı yaparken hata oluştu. Hata detayı: ";
-                message += writeCardException.Message;
+                string message = "Kart basımı yaparken hata oluştu. Hata detayı: " + writeCardException.Message;
                 if (obj["ResultSets"][0][K] != null)
                 {
                     if (message.Length >= 500)

@@ -282,9 +282,9 @@ namespace KapiKart.Models
                 int BakInfo = 0;
                 int cardKind = getLckCardType();
                 _getKeyType = "1111111100000000000000000000000000000000000000000000000000000000000000000000000000000000000000";
-                Encoding Str = System.Text.Encoding.GetEncoding("gb2312");
-                Buff = Str.GetBytes(_getKeyType);
-                CID = Str.GetBytes("00000000000000000000000000000000000000000000000000000000000000000000000000000000000000000");
+                Encoding encoding = System.Text.Encoding.GetEncoding("gb2312");
+                Buff = encoding.GetBytes(_getKeyType);
+                CID = encoding.GetBytes("00000000000000000000000000000000000000000000000000000000000000000000000000000000000000000");
                 BakInfo = st_rdkeycard(cardKind, Buff);
                 AddLog(ShowWrInfo(BakInfo), (TextBox)WriteLog);
                 if (BakInfo == 0)
@@ -368,10 +368,10 @@ namespace KapiKart.Models
                     if (_getRoomNo.Length != 6)
                         throw new Exception("Oda numarası 6 haneli olmalıdır: " + _getRoomNo);
                 }
-                Encoding Str = System.Text.Encoding.GetEncoding("gb2312");
+                Encoding encoding = System.Text.Encoding.GetEncoding("gb2312");
                 _getKeyType =
                         _getKeyType + "11111111" + _getRoomNo + outDate + cDate + loopNo + "0000000000000000000000000000000000000000000";
-                Buff = Str.GetBytes(_getKeyType);
+                Buff = encoding.GetBytes(_getKeyType);
                 iRecord = st_wrkeycard(lockType, Buff);
                 if (iRecord == 0)
                     AddLog("Write data:" + _getKeyType, (TextBox)WriteLog);

@@ -86,11 +86,11 @@ namespace KapiKart.Models
         private int Dakika = 0;
         private string RoomNo = "";
         private byte[] RoomNumber = new byte[4];
-        private byte[] Buffer2 = new byte[8];
-        private byte[] Buffer3 = new byte[3];
+        private byte[] Suite = new byte[8];
+        private byte[] OptionNO = new byte[3];
         private byte[] CiDate = new byte[11];
         private byte[] CoDate = new byte[11];
-        private byte[] Buffer6 = new byte[8];
+        private byte[] OpPara = new byte[8];
         private byte[] CardNumber = new byte[7];
         private Int16[] PubDoor = new Int16[7];
         private string CinStr = "";
@@ -106,7 +106,7 @@ namespace KapiKart.Models
                 Int16 PortNo = 0, j = 0, k = 0, m = 0;
                 String RegCode;
                 char[] RegChr = new char[16];
-                byte[] Buffer4 = new byte[16];
+                byte[] RegCodeBytes = new byte[16];
                 Int16[] ArrSmallInt0_7 = new Int16[7];
 
                 PortNo = Convert.ToInt16(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Com Port Number", "5"));
@@ -140,11 +140,11 @@ namespace KapiKart.Models
 
                 for (m = 0; m < Encoding.ASCII.GetBytes(RegCode).Length; m++)
                 {
-                    Buffer4[m] = Encoding.ASCII.GetBytes(RegCode)[m];
+                    RegCodeBytes[m] = Encoding.ASCII.GetBytes(RegCode)[m];
                 }
 
 
-                RtCode = LV3_SetAuthCode(ref Buffer4[0], ArrSmallInt0_7[0], ArrSmallInt0_7[1], ArrSmallInt0_7[2], ArrSmallInt0_7[3], ArrSmallInt0_7[4], ArrSmallInt0_7[5], ArrSmallInt0_7[6]);
+                RtCode = LV3_SetAuthCode(ref RegCodeBytes[0], ArrSmallInt0_7[0], ArrSmallInt0_7[1], ArrSmallInt0_7[2], ArrSmallInt0_7[3], ArrSmallInt0_7[4], ArrSmallInt0_7[5], ArrSmallInt0_7[6]);
                 AddLog("LV3_SetAuthCode: " + RtCode.ToString(),(TextBox)WriteLog);
 
                 if (RtCode != 0) HataIsle(RtCode, "SystemInitialization");
@@ -691,14 +691,14 @@ namespace KapiKart.Models
 
                 for (i = 0; i < 7; i++)
                 {
-                    Buffer2[i] = 0;
+                    Suite[i] = 0;
                 }
 
-                Buffer2[Buffer2.Count() - 1] = 0;
+                Suite[Suite.Count() - 1] = 0;
 
                 for (i = 0; i < 2; i++)
                 {
-                    Buffer3[i] = 0;
+                    OptionNO[i] = 0;
                 }
 
                 for (i = 0; i < 7; i++)
@@ -708,13 +708,13 @@ namespace KapiKart.Models
 
                 for (i = 0; i < 7; i++)
                 {
-                    Buffer6[i] = 0;
+                    OpPara[i] = 0;
                 }
-                Buffer6[Buffer6.Count() - 1] = 0;
+                OpPara[OpPara.Count() - 1] = 0;
 
                 if (ReadExeIni(HotelId, "EASYPMS", "KaleKilit", "Kartlari Master Olarak Yap", "0") == "1")
                 {
-                    Buffer6[4] = 16;
+                    OpPara[4] = 16;
                 }
                 for (i = 0; i < 11; i++)
                 {
@@ -726,7 +726,7 @@ namespace KapiKart.Models
                 }
 
 
-                RtCode = LV3_IssueGuestCard(RoomNumber, Buffer2, PubDoor, Buffer3, CinStr, CoutStr, Buffer6, 0);
+                RtCode = LV3_IssueGuestCard(RoomNumber, Suite, PubDoor, OptionNO, CinStr, CoutStr, OpPara, 0);
                 if (RtCode != 0)
                 {
 

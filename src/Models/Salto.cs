@@ -556,9 +556,9 @@ namespace KapiKart.Models
             string posJsonData =
                     $@"client_id=webapp&grant_type=password&password={ Uri.EscapeDataString(SaltoPassword)}&scope=offline_access+global&username={ Uri.EscapeDataString(SaltoUserName)}";
 
-            string ConnectionString = post(posJsonData, null, this.SaltoWebServiceConnectAdress , "application/x-www-form-urlencoded");
+            string tokenResponse = post(posJsonData, null, this.SaltoWebServiceConnectAdress , "application/x-www-form-urlencoded");
 
-            dynamic result = JObject.Parse(ConnectionString);
+            dynamic result = JObject.Parse(tokenResponse);
 
             access_token = result.access_token;
             refresh_token = result.refresh_token;

@@ -30,6 +30,8 @@ namespace KapiKart.Models
 
         Task tsk; 
 
+        private bool UseWebService;
+
         public Salto()
         {
              
@@ -83,7 +85,7 @@ namespace KapiKart.Models
             string ROOMNO = obj["ResultSets"][0][K]["ROOMNO"].ToString();
             string INTERFACENAME = obj["ResultSets"][0][K]["INTERFACENAME"].ToString();
 
-            if (!string.IsNullOrEmpty(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", ""))) 
+            if (UseWebService) 
             {
                 AddLog("Cout komutu gönderildi...", (TextBox)WriteLog);
                 SaltoPhoneCout(obj["ResultSets"][0][K]["ROOMNO"].ToString(), obj["ResultSets"][0][K]["ID"].ToString());
@@ -200,7 +202,7 @@ namespace KapiKart.Models
                 this.IslenecekAnahtarSayisi = int.TryParse(obj["ResultSets"][0][K]["KEYCOUNT"].ToString(), out keyCount) ? keyCount : 1;
             }
 
-            if (!string.IsNullOrEmpty(Phone) && !string.IsNullOrEmpty(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", "")))
+            if (!string.IsNullOrEmpty(Phone) && UseWebService)
             {
                 SaltoPhoneCin(roomNo, Phone,  obj["ResultSets"][0][K]["CIN"].ToString(),
                     obj["ResultSets"][0][K]["COUT"].ToString(), 
@@ -361,6 +363,7 @@ namespace KapiKart.Models
             try
             {
                 AddLog("Bağlantı sağlanıyor...", (TextBox)WriteLog);
+                UseWebService = !string.IsNullOrEmpty(ReadExeIni(HotelId, "EASYPMS", "DOORLOCK", "Salto Web Service Url", ""));
                 this.SaltoWebServiceAdress = null;
                 if (!string.IsNullOrEmpty(this.SaltoWebServiceAdress))
                 {

@@ -504,12 +504,11 @@ namespace KapiKart
             catch (Exception e)
             {
 
+                AddLog("Http Post Error: " + e.Message);
                 if (dataError)
                 {
-                    AddLog("Http Post Error: " + e.Message);
                     return "{}";
                 }
-                AddLog("Http Post Error: " + e.Message);
                 return r;
             }
 
